@@ -1,0 +1,24 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public enum ClientState
+{
+	None,
+	CreatingLobby,
+	CreatingPrivateLobby,
+	EnteringLobby,
+	SearchingLobby,
+	WaitingForOpponent,
+	WaitingForReady,
+	Connecting,
+	RestartingConnection,
+	Connected,
+	RestartingScene,
+	Playing,
+	Died,
+	WarmupLevel,
+	RoundFinished,
+	GameFinished,
+	Presentation
+}

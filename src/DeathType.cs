@@ -1,0 +1,10 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public enum DeathType
+{
+	ROTATE,
+	THROW,
+	THROW_AWAY
+}

@@ -1,0 +1,31 @@
+public class InAppsScreen : GameScreen
+{
+	public UnityEngine.GameObject productsObject;
+	public UnityEngine.GameObject statusObject;
+	public UnityEngine.GameObject closeObject;
+	public SpriteText statusLabel;
+	
+	public void showStatus(bool flag, string text, bool hasCLose = true)
+	{
+		productsObject.SetActive(!flag);
+		statusObject.SetActive(flag);
+		if(flag)
+		{
+			statusLabel.Text = text;
+		}
+		closeObject.SetActive(hasCLose);
+		if(hasCLose && flag)
+		{
+			// Index 3 must be the close button in the buttons list; it gets focus only when it is
+			// shown with a status.
+			this.setFocus(3);	
+		}
+	}
+	
+	public override void show() 
+	{
+		base.show();
+		// Always opens on the product list, with no status text.
+		this.showStatus(false, string.Empty);
+	}
+}
