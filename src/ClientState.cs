@@ -5,6 +5,7 @@ using System;
 public enum ClientState
 {
 	None,
+	WaitingForLobby,
 	CreatingLobby,
 	CreatingPrivateLobby,
 	EnteringLobby,

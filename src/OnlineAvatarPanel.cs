@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Delegate OnRankUpdated
 /// </summary>
-public delegate void OnRankUpdated();
+public delegate void OnRankUpdated(int newRank, int difference);
 
 /// <summary>
 /// player panel in Online character select screen

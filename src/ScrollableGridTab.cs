@@ -172,7 +172,7 @@ public class ScrollableGridTab : ScrollableShopTab
         gameEngine.playClick();
     }
 
-    public virtual void scrollRight()
+    public override void scrollRight()
     {
         int col = ((ItemsGridObject)focusedElement).getColumn();
         // The right stop is totalColumns minus 2, matching the number of dots.

@@ -143,7 +143,7 @@ public class ScrollableShopTab : ShopTab
 		}
 	}
 	
-	public virtual void scrollLeft(){
+	public override void scrollLeft(){
 		int index = shopItems.IndexOf(focusedElement);
 		if(index > 0){
 			ShopUIObject obj = shopItems[index-1];
@@ -174,7 +174,7 @@ public class ScrollableShopTab : ShopTab
 		}
 	}
 	
-	public virtual void scrollRight(){
+	public override void scrollRight(){
 		
 		int index = shopItems.IndexOf(focusedElement);
 		

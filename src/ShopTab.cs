@@ -193,4 +193,10 @@ public class ShopTab : MonoBehaviour
 	protected virtual void spawnInitialItems(int currentItemId){
 	
 	}
+
+	public virtual void scrollLeft(){
+	}
+
+	public virtual void scrollRight(){
+	}
 }

@@ -1,0 +1,8 @@
+public enum GameState
+{
+	MAIN_SCREEN,
+	WAITING_FOR_START,
+	PLAYING,
+	PAUSED,
+	END
+}

@@ -1,0 +1,5 @@
+public enum LobbyTimerType
+{
+	SearchGame,
+	KickTimer
+}

@@ -1,0 +1,11 @@
+public enum MultiSwipeState
+{
+	NONE,
+	PRESSED,
+	UP,
+	DOWN,
+	LEFT,
+	RIGHT,
+	SWIPPED_UP,
+	SWIPPED_DOWN
+}

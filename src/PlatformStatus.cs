@@ -1,0 +1,5 @@
+public enum PlatformStatus
+{
+	NotInitialized = 0,
+	Initalized
+}
