@@ -7,7 +7,5 @@ namespace UnityEngine
 
 		public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; this.a = 1f; }
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-
-		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 	}
 }
