@@ -14,6 +14,7 @@ namespace UnityEngine
 		static List<Routine> routines = new List<Routine>();
 		static List<Delayed> delayed = new List<Delayed>();
 		static bool loading;
+		static int frames;
 		static readonly object printLock = new object();
 		static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
 
@@ -65,6 +66,7 @@ namespace UnityEngine
 		/// <summary>Runs one frame of deltaTime seconds (real time; scaled by Time.timeScale).</summary>
 		public static void Frame(float deltaTime)
 		{
+			frames++;
 			Time.Advance(deltaTime);
 			Input.BeginFrame();
 			foreach (MonoBehaviour mb in Behaviours())
@@ -196,6 +198,7 @@ namespace UnityEngine
 			public string name;
 			public Stack<IEnumerator> stack = new Stack<IEnumerator>();
 			public object waitingFor;
+			public int yieldedIn;
 			public Coroutine handle;
 		}
 
@@ -247,6 +250,8 @@ namespace UnityEngine
 			{
 				if (r.handle.done) continue;
 				if (r.owner.destroyed) { r.handle.done = true; continue; }
+				// As in Unity, only the end of the frame comes back within the frame of the yield.
+				if (r.yieldedIn == frames && !(r.waitingFor is WaitForEndOfFrame)) continue;
 				if (!Due(r.waitingFor, endOfFrame)) continue;
 				if (!Step(r)) r.handle.done = true;
 			}
@@ -273,6 +278,7 @@ namespace UnityEngine
 				if (y is IEnumerator) { r.stack.Push((IEnumerator)y); continue; }
 				if (y is WaitForSeconds) ((WaitForSeconds)y).until = Time.time + ((WaitForSeconds)y).seconds;
 				r.waitingFor = y;
+				r.yieldedIn = frames;
 				return !r.handle.done;
 			}
 			return false;
