@@ -9,73 +9,38 @@ using Xunit;
 /// </summary>
 public class MainMenuTests
 {
-	const float DeltaTime = 1f / 60f;
-
 	[Fact]
 	public void MenuComesUpAndItsButtonsOpenScreensThatGoBack()
 	{
-		string data = Directory.CreateTempSubdirectory().FullName;
-		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", data);
-		System.Environment.SetEnvironmentVariable("STEAM_STANDIN_DIR", Directory.CreateTempSubdirectory().FullName);
-		System.Environment.SetEnvironmentVariable("STEAM_STANDIN_USER", "tester");
-		List<string> output = new List<string>();
-		System.Action<string> console = Engine.Output;
-		Engine.Output = output.Add;
-		try
+		using (GameRun game = new GameRun())
 		{
-			Scene.Build();
-			Frames(5);
+			List<string> output = game.Output;
 			Assert.Equal(ScreenType.MAIN_SCREEN, GUIController.Instance.getCurrentState());
 			Assert.Contains("[ui] MainScreen in", output);
 			Assert.Contains("[text] MenuAvatar/Name: tester", output);
-			Assert.True(Focused("MainScreen/SinglePlayer"));
+			Assert.True(game.Focused("MainScreen/SinglePlayer"));
 
-			Press(KeyCode.DownArrow);
-			Assert.True(Focused("MainScreen/Multiplayer"));
-			Press(KeyCode.Return);
+			game.Press(KeyCode.DownArrow);
+			Assert.True(game.Focused("MainScreen/Multiplayer"));
+			game.Press(KeyCode.Return);
 			Assert.Equal(ScreenType.MULTI_MENU_SCREEN, GUIController.Instance.getCurrentState());
 			Assert.Contains("[ui] MultiMenu in", output);
-			Press(KeyCode.Escape);
-			Frames(30);
+			game.Press(KeyCode.Escape);
+			game.Frames(30);
 			Assert.Equal(ScreenType.MAIN_SCREEN, GUIController.Instance.getCurrentState());
-			Assert.True(Focused("MainScreen/Multiplayer"));
+			Assert.True(game.Focused("MainScreen/Multiplayer"));
 
-			Assert.True(Scene.Click(Scene.Find("MainScreen/Options"), DeltaTime));
-			Frames(2);
+			Assert.True(game.Click("MainScreen/Options"));
 			Assert.Equal(ScreenType.SETTING_SCREEN, GUIController.Instance.getCurrentState());
 			Assert.Contains("[ui] Options in", output);
-			Press(KeyCode.Escape);
-			Frames(30);
+			game.Press(KeyCode.Escape);
+			game.Frames(30);
 			Assert.Equal(ScreenType.MAIN_SCREEN, GUIController.Instance.getCurrentState());
-			Assert.True(Focused("MainScreen/Options"));
+			Assert.True(game.Focused("MainScreen/Options"));
 
 			Application.Quit();
 			Assert.True(Engine.QuitRequested);
-			Assert.True(File.Exists(Path.Combine(data, "PlayerPrefs.txt")));
+			Assert.True(File.Exists(Path.Combine(game.DataDir, "PlayerPrefs.txt")));
 		}
-		finally
-		{
-			Engine.Output = console;
-		}
-	}
-
-	static void Frames(int count)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			Engine.Frame(DeltaTime);
-		}
-	}
-
-	/// <summary>Down on one frame, released on the next (Submit and Cancel act on the release).</summary>
-	static void Press(KeyCode key)
-	{
-		Input.PressKey(key);
-		Frames(3);
-	}
-
-	static bool Focused(string button)
-	{
-		return Scene.Find(button).GetComponent<FocusedButton>().IsFocused();
 	}
 }

@@ -35,6 +35,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in objects) MarkDestroyed(go);
 			objects = new List<GameObject>();
+			behaviours = null;
 			routines = new List<Routine>();
 			delayed = new List<Delayed>();
 			pendingDestroys = new List<PendingDestroy>();
@@ -97,6 +98,13 @@ namespace UnityEngine
 		internal static void Register(GameObject go)
 		{
 			objects.Add(go);
+			behaviours = null;
+		}
+
+		/// <summary>Drops the list of behaviours, made again when next asked: a component was added or destroyed.</summary>
+		internal static void Changed()
+		{
+			behaviours = null;
 		}
 
 		static bool Runs(MonoBehaviour mb)
@@ -104,14 +112,18 @@ namespace UnityEngine
 			return !mb.destroyed && mb.enabled && mb.awoken && mb.gameObject.activeInHierarchy;
 		}
 
+		static List<MonoBehaviour> behaviours;
+
+		/// <summary>The scene's behaviours in the order made; the list is not changed once handed out.</summary>
 		static List<MonoBehaviour> Behaviours()
 		{
+			if (behaviours != null) return behaviours;
 			List<MonoBehaviour> all = new List<MonoBehaviour>();
 			foreach (GameObject go in objects)
 				if (!go.destroyed && !go.InAsset)
 					foreach (Component c in go.components)
 						if (c is MonoBehaviour && !c.destroyed) all.Add((MonoBehaviour)c);
-			return all;
+			return behaviours = all;
 		}
 
 		internal static IEnumerable<Component> SceneComponents(Type type)
@@ -316,10 +328,11 @@ namespace UnityEngine
 				{
 					p.target.destroyed = true;
 					((Component)p.target).gameObject.components.Remove((Component)p.target);
+					behaviours = null;
 				}
 				else p.target.destroyed = true;
 			}
-			objects.RemoveAll(go => go.destroyed);
+			if (objects.RemoveAll(go => go.destroyed) > 0) behaviours = null;
 			routines.RemoveAll(r => r.owner.destroyed);
 		}
 

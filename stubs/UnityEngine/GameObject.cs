@@ -76,6 +76,7 @@ namespace UnityEngine
 			c.owner = this;
 			c.name = name;
 			components.Add(c);
+			Engine.Changed();
 		}
 
 		public T AddComponent<T>() where T : Component
