@@ -19,7 +19,11 @@ public static class Scene
 	const float BladeRadius = 0.25f;
 	const float FlyRadius = 0.25f;
 	const int Flies = 16;
-	const int Hats = 6;
+	/// <summary>
+	/// The hats tab is a grid of three-high columns whose arrows stop at every column but the first
+	/// and last, so it takes more than three columns for left and right to move along it.
+	/// </summary>
+	const int Hats = 12;
 	const int Clocks = 6;
 	const int Rounds = 9;
 
@@ -166,10 +170,14 @@ public static class Scene
 		FocusedButton help = Button("MainScreen/Help", main, main, "OnHelp");
 		FocusedButton exit = Button("MainScreen/Exit", main, main, "OnExit");
 		FocusedButton shop = Button("MainScreen/Shop", main, engine, "showShop");
-		Column(single, multi, options, help, exit, shop);
+		FocusedButton hats = Button("MainScreen/Hats", main, engine, "showHats");
+		FocusedButton clocks = Button("MainScreen/Clocks", main, engine, "showClocks");
+		Column(single, multi, options, help, exit, shop, hats, clocks);
 		exit.rightButton = statsButton;
 		shop.rightButton = statsButton;
-		main.buttons = List(single, multi, options, help, exit, statsButton, achievementsButton, shop);
+		hats.rightButton = statsButton;
+		clocks.rightButton = statsButton;
+		main.buttons = List(single, multi, options, help, exit, statsButton, achievementsButton, shop, hats, clocks);
 		main.statsButton = statsButton;
 		gui.mainScreenHeroPosition = Obj("MainScreen/HeroPosition", main.transform, new Vector3(3f, 0f, 0f)).transform;
 
