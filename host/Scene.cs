@@ -343,10 +343,10 @@ public static class Scene
 		warmup.counterPanel = Panel("Warmup/Countdown", warmup.transform);
 		warmup.roundPanel = Panel("Warmup/Round", warmup.transform);
 		warmup.blackPanel = Panel("Warmup/Black", warmup.transform);
-		warmup.countNumbers = new GameObject[] { Obj("Warmup/Countdown/3", warmup.counterPanel.transform, Vector3.zero, false),
-			Obj("Warmup/Countdown/2", warmup.counterPanel.transform, Vector3.zero, false), Obj("Warmup/Countdown/1", warmup.counterPanel.transform, Vector3.zero, false),
-			Obj("Warmup/Countdown/Go", warmup.counterPanel.transform, Vector3.zero, false) };
-		warmup.roundNumbers = Objects("Warmup/Round/", warmup.roundPanel.transform, Rounds, 1);
+		warmup.countNumbers = new GameObject[] { Label("Warmup/Countdown/3", warmup.counterPanel.transform, "3"),
+			Label("Warmup/Countdown/2", warmup.counterPanel.transform, "2"), Label("Warmup/Countdown/1", warmup.counterPanel.transform, "1"),
+			Label("Warmup/Countdown/Go", warmup.counterPanel.transform, "GO") };
+		warmup.roundNumbers = RoundLabels("Warmup/Round/", warmup.roundPanel.transform);
 		warmup.countClip = Clip("Count");
 		warmup.goClip = Clip("Go");
 		warmup.audioSource = warmup.gameObject.AddComponent<AudioSource>();
@@ -368,9 +368,9 @@ public static class Scene
 		local.buttons = EndButtons("LocalEnd", local);
 		local.resultPlayerLabel = new ResultPlayerLabel[] { Result("LocalEnd/First", local.transform), Result("LocalEnd/Second", local.transform) };
 		local.levelProgressBar = Progress("LocalEnd/Level", local.transform);
-		local.resultObj = Obj("LocalEnd/MatchResult", local.transform);
+		local.resultObj = Label("LocalEnd/MatchResult", local.transform, "MATCH OVER");
 		local.roundObj = Obj("LocalEnd/RoundResult", local.transform);
-		local.roundNumber = Objects("LocalEnd/RoundResult/Round", local.roundObj.transform, Rounds, 1);
+		local.roundNumber = RoundLabels("LocalEnd/RoundResult/Round", local.roundObj.transform);
 		gui.localEndScreen = local;
 	}
 
@@ -465,7 +465,7 @@ public static class Scene
 		for (int i = 0; i < 3; i++)
 		{
 			SwitchButton cup = Make<SwitchButton>(name + "/Cup" + (i + 1), wins.transform);
-			cup.onButton = Obj(cup.name + "/Won", cup.transform);
+			cup.onButton = Label(cup.name + "/Won", cup.transform, "WON");
 			cup.offButton = Obj(cup.name + "/Empty", cup.transform);
 			wins.cupSwitchers[i] = cup;
 		}
@@ -932,6 +932,24 @@ public static class Scene
 		GameObject[] objects = new GameObject[count];
 		for (int i = 0; i < count; i++) objects[i] = Obj(prefix + (first + i), parent, Vector3.zero, false);
 		return objects;
+	}
+
+	/// <summary>
+	/// A picture of a word or number (no art): hidden, with a text mesh reading what it shows; the
+	/// text prints when the picture is switched on.
+	/// </summary>
+	static GameObject Label(string name, Transform parent, string text)
+	{
+		GameObject go = Obj(name, parent, Vector3.zero, false);
+		go.AddComponent<TextMesh>().text = text;
+		return go;
+	}
+
+	static GameObject[] RoundLabels(string prefix, Transform parent)
+	{
+		GameObject[] labels = new GameObject[Rounds];
+		for (int i = 0; i < Rounds; i++) labels[i] = Label(prefix + (i + 1), parent, "ROUND " + (i + 1));
+		return labels;
 	}
 
 	static AudioSource[] Sources(string prefix, int count)

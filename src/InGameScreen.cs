@@ -25,7 +25,7 @@ public class InGameScreen : GameScreen {
 				localPlayerAvatars[1].gameObject.SetActive(true);
 				
 				localPlayerAvatars[0].OnShow(PlayerFactory.GetCurrentPlayerID(PlayerID.One), PlayerID.One);
-				localPlayerAvatars[1].OnShow(PlayerFactory.GetCurrentPlayerID(PlayerID.Two), PlayerID.One);
+				localPlayerAvatars[1].OnShow(PlayerFactory.GetCurrentPlayerID(PlayerID.Two), PlayerID.Two);
 				
 				ShowPlayerWinsCounters(2);
 				break;

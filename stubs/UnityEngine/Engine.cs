@@ -18,6 +18,9 @@ namespace UnityEngine
 		static readonly object printLock = new object();
 		static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
 
+		/// <summary>True while a scene is being built, before its Awakes.</summary>
+		internal static bool Loading { get { return loading; } }
+
 		/// <summary>True once Application.Quit ran: the host's loop ends.</summary>
 		public static bool QuitRequested { get; internal set; }
 
@@ -171,7 +174,9 @@ namespace UnityEngine
 
 		internal static void OnActivated(GameObject go)
 		{
-			if (!loading) AwakeAll(go);
+			if (loading) return;
+			AwakeAll(go);
+			foreach (TextMesh text in go.GetComponentsInChildren<TextMesh>(false)) text.ComeIntoView();
 		}
 
 		internal static void OnDeactivated(GameObject go)

@@ -1,5 +1,6 @@
 // Stand-in for Unity's rendering types (UnityEngine): renderers, materials, textures, text meshes and
-// cameras keep their state and draw nothing. A TextMesh prints its text when it changes.
+// cameras keep their state and draw nothing. A TextMesh prints its text when it changes and when it
+// comes into view (its object or a parent is switched on); a scene's own texts print only then.
 namespace UnityEngine
 {
 	public class Texture : Object
@@ -96,8 +97,13 @@ namespace UnityEngine
 			{
 				if (shown == value) return;
 				shown = value;
-				if (!gameObject.InAsset) Engine.Print("[text] " + name + ": " + value);
+				if (!gameObject.InAsset && !Engine.Loading) Engine.Print("[text] " + name + ": " + value);
 			}
+		}
+
+		internal void ComeIntoView()
+		{
+			if (shown != null) Engine.Print("[text] " + name + ": " + shown);
 		}
 
 		public Color color { get; set; }
