@@ -227,6 +227,8 @@ public static class Scene
 		MenuAvatarPanel avatar = Avatar<MenuAvatarPanel>("MenuAvatar", guiRoot);
 		avatar.notYetText = Obj("MenuAvatar/RankNotYet", avatar.avatarParent.transform);
 		avatar.bkgTransform = Obj("MenuAvatar/Background", avatar.avatarParent.transform).transform;
+		// On the menus from the start; the game brings it back in when a round ends.
+		avatar.avatarPanel.BringIn();
 		return avatar;
 	}
 
