@@ -31,30 +31,7 @@ public class UIButton : MonoBehaviour
 	}
 }
 
-public class UIButton3D : MonoBehaviour
+/// <summary>The 3D button: it works as UIButton does.</summary>
+public class UIButton3D : UIButton
 {
-	public enum CONTROL_STATE
-	{
-		NORMAL,
-		OVER,
-		ACTIVE,
-		DISABLED
-	}
-
-	public MonoBehaviour scriptWithMethodToInvoke;
-	public string methodToInvoke;
-	CONTROL_STATE state;
-
-	public bool controlIsEnabled { get { return state != CONTROL_STATE.DISABLED; } }
-
-	public void SetControlState(CONTROL_STATE s)
-	{
-		state = s;
-	}
-
-	public void Click()
-	{
-		if (controlIsEnabled && scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke))
-			scriptWithMethodToInvoke.Invoke(methodToInvoke, 0f);
-	}
 }

@@ -42,8 +42,6 @@ public class UIManager : MonoBehaviour
 		}
 		UIButton b = button.GetComponent<UIButton>();
 		if (b != null) b.Click();
-		UIButton3D b3 = button.GetComponent<UIButton3D>();
-		if (b3 != null) b3.Click();
 		if (guiInterface != null) guiInterface.OnButtonOff(button);
 		return true;
 	}
