@@ -11,8 +11,6 @@ public class PackedSprite : MonoBehaviour
 
 	public Color color { get { return spriteColor; } }
 
-	public string PlayingAnimation { get { return playing; } }
-
 	public void SetColor(Color c)
 	{
 		spriteColor = c;
@@ -20,7 +18,7 @@ public class PackedSprite : MonoBehaviour
 
 	public void PlayAnim(int index)
 	{
-		playing = index < textureAnimations.Length ? textureAnimations[index].name : index.ToString();
+		playing = index.ToString();
 	}
 
 	public void PlayAnim(string name)
@@ -31,6 +29,5 @@ public class PackedSprite : MonoBehaviour
 
 public class TextureAnim
 {
-	public string name;
 	public int loopCycles;
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class SpriteText : MonoBehaviour
 {
-	public float characterSize = 0.5f;
+	const float CharacterSize = 0.5f;
 	string text;
 
 	public string Text
@@ -22,6 +22,6 @@ public class SpriteText : MonoBehaviour
 
 	public float GetWidth(string str)
 	{
-		return str == null ? 0f : str.Length * characterSize;
+		return str == null ? 0f : str.Length * CharacterSize;
 	}
 }

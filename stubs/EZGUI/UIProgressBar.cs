@@ -15,8 +15,6 @@ public class UIProgressBar : MonoBehaviour
 
 public class EZScreenPlacement : MonoBehaviour
 {
-	public Vector3 screenPos;
-
 	/// <summary>Places the object again for the current screen size; with nothing drawn, the placement stays.</summary>
 	public void UpdateCamera()
 	{

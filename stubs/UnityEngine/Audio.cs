@@ -11,15 +11,15 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
 		public float volume { get; set; }
-		public bool isPlaying { get; private set; }
+		bool playing;
 
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { playing = true; }
+		public void Stop() { playing = false; }
 	}
 
 	public class Animator : Behaviour
 	{
-		public string state { get; private set; }
+		string state;
 
 		public void Play(string stateName) { state = stateName; }
 		public void Play(string stateName, int layer, float normalizedTime) { state = stateName; }

@@ -31,8 +31,8 @@ namespace UnityEngine
 	public sealed class Rigidbody2D : Component
 	{
 		public RigidbodyConstraints2D constraints { get; set; }
-		public Vector2 force { get; private set; }
-		public float torque { get; private set; }
+		Vector2 force;
+		float torque;
 
 		public void AddForce(Vector2 force) { this.force = new Vector2(this.force.x + force.x, this.force.y + force.y); }
 		public void AddTorque(float torque) { this.torque += torque; }

@@ -15,14 +15,10 @@ namespace UnityEngine
 
 	public sealed class Texture2D : Texture
 	{
-		public int width { get; private set; }
-		public int height { get; private set; }
 		byte[] pixels;
 
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
 		{
-			this.width = width;
-			this.height = height;
 			pixels = new byte[width * height * (textureFormat == TextureFormat.RGBA32 ? 4 : 3)];
 		}
 
@@ -73,7 +69,7 @@ namespace UnityEngine
 				if (text != null)
 				{
 					int length = text.text == null ? 0 : text.text.Length;
-					return new Bounds { size = new Vector3(length * text.characterSize * System.Math.Abs(scale.x), text.characterSize * System.Math.Abs(scale.y), 0f) };
+					return new Bounds { size = new Vector3(length * TextMesh.CharacterSize * System.Math.Abs(scale.x), TextMesh.CharacterSize * System.Math.Abs(scale.y), 0f) };
 				}
 				return new Bounds { size = new Vector3(System.Math.Abs(scale.x), System.Math.Abs(scale.y), System.Math.Abs(scale.z)) };
 			}
@@ -88,7 +84,7 @@ namespace UnityEngine
 	{
 		string shown;
 
-		public float characterSize = 0.1f;
+		internal const float CharacterSize = 0.1f;
 
 		public string text
 		{
