@@ -578,11 +578,12 @@ public static class Scene
 		for (int i = 0; i < 3; i++)
 		{
 			string name = "Presentation/Player" + (i + 2);
-			presentation.presentationObjs[i] = Obj(name, presentation.transform);
-			PresentationPanel panel = Make<PresentationPanel>(name + "/Info", presentation.presentationObjs[i].transform);
-			panel.rankText = Text(name + "/Rank", panel.transform);
-			panel.winsText = Text(name + "/Wins", panel.transform);
-			panel.bestText = Text(name + "/Best", panel.transform);
+			// The panel waits for the member's data while its info is hidden, so it stays active itself.
+			PresentationPanel panel = Make<PresentationPanel>(name, presentation.transform);
+			presentation.presentationObjs[i] = Obj(name + "/Info", panel.transform);
+			panel.rankText = Text(name + "/Info/Rank", presentation.presentationObjs[i].transform);
+			panel.winsText = Text(name + "/Info/Wins", presentation.presentationObjs[i].transform);
+			panel.bestText = Text(name + "/Info/Best", presentation.presentationObjs[i].transform);
 			presentation.presentationPanel[i] = panel;
 			presentation.heroPanels[i] = Obj(name + "Hero", presentation.transform);
 		}

@@ -8,10 +8,9 @@ using Steamworks;
 public class LobbyManager : INetworkReceiver
 {
     /// <summary>
-    /// Lobbies still to try, fullest first; it is assigned only by a lobby search, so entering a
-    /// lobby before any search reaches a null list here.
+    /// Lobbies still to try, fullest first; it is filled by a lobby search and empty before any.
     /// </summary>
-    private List<CSteamID> lobbyListQueue;
+    private List<CSteamID> lobbyListQueue = new List<CSteamID>();
     private SteamNetwork steamNetwork;
 
     public LobbyManager()

@@ -166,7 +166,7 @@ public static class P2PManager
 	/// <param name="message">Message.</param>
 	public static bool SendP2PPacketUnreliable(CSteamID steamIDRemote, BaseServerMessage message)
 	{
-		return P2PManager.SendP2PPacket(steamIDRemote, message.ToBytes());
+		return P2PManager.SendP2PPacketUnreliable(steamIDRemote, message.ToBytes());
 	}
 
 	/// <summary>

@@ -336,7 +336,7 @@ public class Player : MonoBehaviour {
 			throwFly(torgeForce*50f);
 		}
 		muchaPanel.Dismiss();
-		environment.handleDied(this, (int)currentDeathType);
+		environment.handleDied(this, speed);
 	}
 	protected IEnumerator scheduledMove(Transform tr, Vector3 pos, float time){
 		yield return new WaitForSeconds(time);
