@@ -139,12 +139,14 @@ public class OnlineMatchTests
 			Assert.True(game.Click("OnlineSelect/Back"));
 			game.Seconds(1);
 
-			// The last member left, so the lobby is gone when the invite is taken up.
+			// Taken up later, as a game started with +connect_lobby does, the invite finds its lobby gone.
 			MultiplayerManager.Instance.JoinLobby(new CSteamID(lobby));
 			game.Frames(5);
 			Assert.Equal(ClientState.SearchingLobby, MultiplayerClientState.ClientState);
 			game.Seconds(4.5f);
 			Assert.Equal("[text] StatusPanel/Status/Message: SEARCHING GAME", game.Output.FindLast(line => line.StartsWith("[text] StatusPanel/Status/Message")));
+			Assert.True(game.Click("StatusPanel/Back"));
+			Assert.Equal(ClientState.None, MultiplayerClientState.ClientState);
 		}
 	}
 }
