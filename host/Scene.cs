@@ -599,6 +599,10 @@ public static class Scene
 		}
 
 		MultiplayerManager manager = Make<MultiplayerManager>("Multiplayer", t);
+		// Invite Friend makes a private lobby; its invite goes out once the lobby is entered.
+		UIButton invite = Find("MultiMenu/InviteFriend").GetComponent<UIButton>();
+		invite.scriptWithMethodToInvoke = manager;
+		invite.methodToInvoke = "CreatePrivateLobby";
 		manager.audioClips = new AudioClip[] { Clip("PlayerEntered"), Clip("PlayerLeft") };
 		manager.screenStatusBar = StatusBar("Multiplayer/Status", manager.transform);
 		StatusBarPanel bar = Make<StatusBarPanel>("StatusPanel", t);

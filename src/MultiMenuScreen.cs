@@ -44,7 +44,7 @@ public class MultiMenuScreen : GameScreen {
     }
 
     public void OnInviteFriend(){
-        MultiplayerManager.Instance.CreatePrivateLobby();
+
     }
 
     public void OnCreateGame(){
