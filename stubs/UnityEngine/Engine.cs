@@ -151,7 +151,22 @@ namespace UnityEngine
 			MethodInfo m = Find(mb.GetType(), message);
 			if (m == null) return null;
 			object[] given = m.GetParameters().Length == 0 ? null : (args != null && args.Length > 0 ? args : new object[m.GetParameters().Length]);
-			return m.Invoke(mb, given);
+			return Call(m, mb, given);
+		}
+
+		/// <summary>As in Unity, an exception thrown by a script is logged (to standard error) and the
+		/// frame goes on.</summary>
+		static object Call(MethodInfo m, object target, object[] args)
+		{
+			try
+			{
+				return m.Invoke(target, args);
+			}
+			catch (TargetInvocationException e)
+			{
+				Console.Error.WriteLine(e.InnerException);
+				return null;
+			}
 		}
 
 		static MethodInfo Find(Type type, string message)
@@ -257,7 +272,7 @@ namespace UnityEngine
 				if (d.owner.destroyed) continue;
 				MethodInfo m = Find(d.owner.GetType(), d.method);
 				if (m == null) throw new MissingMethodException(d.owner.GetType().Name, d.method);
-				m.Invoke(d.owner, null);
+				Call(m, d.owner, null);
 			}
 		}
 
@@ -290,7 +305,16 @@ namespace UnityEngine
 			while (r.stack.Count > 0)
 			{
 				IEnumerator top = r.stack.Peek();
-				if (!top.MoveNext()) { r.stack.Pop(); continue; }
+				try
+				{
+					if (!top.MoveNext()) { r.stack.Pop(); continue; }
+				}
+				catch (Exception e)
+				{
+					// A coroutine that throws ends there, logged as Unity logs it.
+					Console.Error.WriteLine(e);
+					return false;
+				}
 				object y = top.Current;
 				if (y is IEnumerator) { r.stack.Push((IEnumerator)y); continue; }
 				if (y is WaitForSeconds) ((WaitForSeconds)y).until = Time.time + ((WaitForSeconds)y).seconds;
