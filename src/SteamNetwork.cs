@@ -11,18 +11,6 @@ public class SteamNetwork
 	private INetworkReceiver receiver;
 	private CSteamID lobby;
 
-	private Callback<FavoritesListChanged_t> favoritesListChanged;
-	private Callback<LobbyInvite_t> lobbyInvite;
-	private Callback<LobbyEnter_t> lobbyEnter;
-	private Callback<LobbyDataUpdate_t> lobbyDataUpdate;
-	private Callback<LobbyChatUpdate_t> lobbyChatUpdate;
-	private Callback<LobbyChatMsg_t> lobbyChatMsg;
-	private Callback<LobbyGameCreated_t> lobbyGameCreated;
-	private Callback<LobbyKicked_t> lobbyKicked;
-	private Callback<FavoritesListAccountsUpdated_t> favoritesListAccountsUpdated;
-	private Callback<GameLobbyJoinRequested_t> gameLobbyJoinRequested;
-	private Callback<P2PSessionRequest_t> p2pSessionRequest;
-	private Callback<P2PSessionConnectFail_t> p2pSessionConnectFail;
 	private CallResult<LobbyMatchList_t> lobbyMatchList;
 	private CallResult<LobbyCreated_t> lobbyCreated;
 
@@ -31,19 +19,19 @@ public class SteamNetwork
 	/// </summary>
 	public SteamNetwork()
 	{
-		favoritesListChanged = Callback<FavoritesListChanged_t>.Create(OnFavoritesListChanged);
-		lobbyInvite = Callback<LobbyInvite_t>.Create(OnLobbyInvite);
-		lobbyEnter = Callback<LobbyEnter_t>.Create(OnLobbyEnter);
-		lobbyDataUpdate = Callback<LobbyDataUpdate_t>.Create(OnLobbyDataUpdate);
-		lobbyChatUpdate = Callback<LobbyChatUpdate_t>.Create(OnLobbyChatUpdate);
-		lobbyChatMsg = Callback<LobbyChatMsg_t>.Create(OnLobbyChatMsg);
-		lobbyGameCreated = Callback<LobbyGameCreated_t>.Create(OnLobbyGameCreated);
-		lobbyKicked = Callback<LobbyKicked_t>.Create(OnLobbyKicked);
-		favoritesListAccountsUpdated = Callback<FavoritesListAccountsUpdated_t>.Create(OnFavoritesListAccountsUpdated);
-		gameLobbyJoinRequested = Callback<GameLobbyJoinRequested_t>.Create(OnGameLobbyJoinRequested);
-		p2pSessionRequest = Callback<P2PSessionRequest_t>.Create(OnP2PSessionRequest);
-		p2pSessionConnectFail = Callback<P2PSessionConnectFail_t>.Create(OnP2PSessionConnectFail);
-		lobbyMatchList = CallResult<LobbyMatchList_t>.Create(OnLobbyMatchList);
+		Callback<FavoritesListChanged_t>.Create(p => receiver.OnFavoritesListChanged(p));
+		Callback<LobbyInvite_t>.Create(p => receiver.OnLobbyInvite(p));
+		Callback<LobbyEnter_t>.Create(OnLobbyEnter);
+		Callback<LobbyDataUpdate_t>.Create(p => receiver.OnLobbyDataUpdate(p));
+		Callback<LobbyChatUpdate_t>.Create(p => receiver.OnLobbyChatUpdate(p));
+		Callback<LobbyChatMsg_t>.Create(p => receiver.OnLobbyChatMsg(p));
+		Callback<LobbyGameCreated_t>.Create(p => receiver.OnLobbyGameCreated(p));
+		Callback<LobbyKicked_t>.Create(p => receiver.OnLobbyKicked(p));
+		Callback<FavoritesListAccountsUpdated_t>.Create(p => receiver.OnFavoritesListAccountsUpdated(p));
+		Callback<GameLobbyJoinRequested_t>.Create(p => receiver.OnGameLobbyJoinRequested(p));
+		Callback<P2PSessionRequest_t>.Create(p => receiver.OnP2PSessionRequest(p));
+		Callback<P2PSessionConnectFail_t>.Create(p => receiver.OnP2PSessionConnectFail(p));
+		lobbyMatchList = CallResult<LobbyMatchList_t>.Create((p, bIOFailure) => receiver.OnLobbyMatchList(p, bIOFailure));
 		lobbyCreated = CallResult<LobbyCreated_t>.Create(OnLobbyCreated);
 	}
 
@@ -267,22 +255,6 @@ public class SteamNetwork
 	}
 
 	#region -- Steam callbacks --
-	private void OnFavoritesListChanged(FavoritesListChanged_t pCallback)
-	{
-		if (receiver != null)
-		{
-			receiver.OnFavoritesListChanged(pCallback);
-		}
-	}
-
-	private void OnLobbyInvite(LobbyInvite_t pCallback)
-	{
-		if (receiver != null)
-		{
-			receiver.OnLobbyInvite(pCallback);
-		}
-	}
-
 	/// <summary>
 	/// A failed enter of the current lobby clears it, so the game is not left holding a lobby it
 	/// is not in. A successful one is passed on as it is: the receiver compares it with Lobby.
@@ -294,58 +266,7 @@ public class SteamNetwork
 		{
 			lobby = CSteamID.Nil;
 		}
-		if (receiver != null)
-		{
-			receiver.OnLobbyEnter(pCallback, response);
-		}
-	}
-
-	private void OnLobbyDataUpdate(LobbyDataUpdate_t pCallback)
-	{
-		if (receiver != null)
-		{
-			receiver.OnLobbyDataUpdate(pCallback);
-		}
-	}
-
-	private void OnLobbyChatUpdate(LobbyChatUpdate_t pCallback)
-	{
-		if (receiver != null)
-		{
-			receiver.OnLobbyChatUpdate(pCallback);
-		}
-	}
-
-	private void OnLobbyChatMsg(LobbyChatMsg_t pCallback)
-	{
-		if (receiver != null)
-		{
-			receiver.OnLobbyChatMsg(pCallback);
-		}
-	}
-
-	private void OnLobbyGameCreated(LobbyGameCreated_t pCallback)
-	{
-		if (receiver != null)
-		{
-			receiver.OnLobbyGameCreated(pCallback);
-		}
-	}
-
-	private void OnLobbyMatchList(LobbyMatchList_t pCallback, bool bIOFailure)
-	{
-		if (receiver != null)
-		{
-			receiver.OnLobbyMatchList(pCallback, bIOFailure);
-		}
-	}
-
-	private void OnLobbyKicked(LobbyKicked_t pCallback)
-	{
-		if (receiver != null)
-		{
-			receiver.OnLobbyKicked(pCallback);
-		}
+		receiver.OnLobbyEnter(pCallback, response);
 	}
 
 	/// <summary>
@@ -357,42 +278,8 @@ public class SteamNetwork
 		{
 			lobby = new CSteamID(pCallback.m_ulSteamIDLobby);
 		}
-		if (receiver != null)
-		{
-			receiver.OnLobbyCreated(pCallback, bIOFailure);
-		}
+		receiver.OnLobbyCreated(pCallback, bIOFailure);
 	}
 
-	private void OnFavoritesListAccountsUpdated(FavoritesListAccountsUpdated_t pCallback)
-	{
-		if (receiver != null)
-		{
-			receiver.OnFavoritesListAccountsUpdated(pCallback);
-		}
-	}
-
-	private void OnGameLobbyJoinRequested(GameLobbyJoinRequested_t pCallback)
-	{
-		if (receiver != null)
-		{
-			receiver.OnGameLobbyJoinRequested(pCallback);
-		}
-	}
-
-	private void OnP2PSessionRequest(P2PSessionRequest_t pCallback)
-	{
-		if (receiver != null)
-		{
-			receiver.OnP2PSessionRequest(pCallback);
-		}
-	}
-
-	private void OnP2PSessionConnectFail(P2PSessionConnectFail_t pCallback)
-	{
-		if (receiver != null)
-		{
-			receiver.OnP2PSessionConnectFail(pCallback);
-		}
-	}
 	#endregion
 }
