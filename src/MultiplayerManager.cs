@@ -908,8 +908,7 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
                 member.rank = rank;
             }
             AvatarsManager.Instance.UpdateAvatarRank(0, rank);
-            // Both calls update avatar 0's rank; the second passes skill as the rank.
-            AvatarsManager.Instance.UpdateAvatarRank(0, skill);
+            AvatarsManager.Instance.UpdateAvatarSkill(0, skill);
         }
     }
 

@@ -56,7 +56,8 @@ public class StatisticsAndExitTests
 
 	/// <summary>
 	/// The rank shows from the fifth rated multiplayer game on, and each skill upload (the rating
-	/// change at a match's end) brings the new skill and rank.
+	/// change at a match's end) brings the new skill and rank, also while a lobby is open, where
+	/// the lobby's member data is updated too.
 	/// </summary>
 	[Fact]
 	public void MenuAvatarShowsTheRankAfterFiveRatedGames()
@@ -68,18 +69,28 @@ public class StatisticsAndExitTests
 		}
 		using (GameRun game = new GameRun("bob", steam))
 		{
+			Assert.True(game.Click("MainScreen/Multiplayer"));
+			Assert.True(game.Click("MultiMenu/CreateGame"));
+			game.Seconds(1);
+			Assert.Equal(ScreenType.ONLINE_SELECT, GUIController.Instance.getCurrentState());
 			for (int played = 0; played < 5; played++)
 			{
 				Assert.False(Scene.Find("MenuAvatar/Rank").activeSelf);
 				Won(game, 1);
 			}
 			Assert.True(Scene.Find("MenuAvatar/Rank").activeSelf);
-			Assert.Contains("[text] MenuAvatar/Skill: 6250", game.Output);
-			Assert.Contains("[text] MenuAvatar/Rank: 2", game.Output);
+			Assert.Equal("6250", LastShown(game, "MenuAvatar/Skill"));
+			Assert.Equal("2", LastShown(game, "MenuAvatar/Rank"));
 			Won(game, 1);
-			Assert.Contains("[text] MenuAvatar/Skill: 6300", game.Output);
-			Assert.Contains("[text] MenuAvatar/Rank: 1", game.Output);
+			Assert.Equal("6300", LastShown(game, "MenuAvatar/Skill"));
+			Assert.Equal("1", LastShown(game, "MenuAvatar/Rank"));
 		}
+	}
+
+	static string LastShown(GameRun game, string text)
+	{
+		string prefix = "[text] " + text + ": ";
+		return game.Output.FindLast(line => line.StartsWith(prefix))?.Substring(prefix.Length);
 	}
 
 	/// <summary>The rating changes of won matches (50 points each, without known opponents).</summary>
