@@ -824,7 +824,10 @@ public static class Scene
 
 	/// <summary>
 	/// A clock, carried by the whole hand (the arm skins in hands[], one per light index): the face
-	/// holds the four player locations in Player.GetQuarter's order and the two clock hands.
+	/// holds the four player locations and the two clock hands. Location i lies in the quarter that
+	/// Player.GetQuarter numbers (i + 1) % 4 (bottom-left, bottom-right, top-right, top-left): the fly
+	/// starts on the last location and a hop sends the quarter it leaves as the index of the
+	/// location it heads to.
 	/// </summary>
 	static GameObject Clock(int id, GameObject arrow, Transform star)
 	{
@@ -841,10 +844,10 @@ public static class Scene
 		Transform face = Obj(n + "/Face", whole).transform;
 		env.clockTransform = face;
 		env.playerLocations = new Transform[] {
-			Obj(n + "/Location0", face, new Vector3(-Corner, Corner, 0f)).transform,
-			Obj(n + "/Location1", face, new Vector3(-Corner, -Corner, 0f)).transform,
-			Obj(n + "/Location2", face, new Vector3(Corner, -Corner, 0f)).transform,
-			Obj(n + "/Location3", face, new Vector3(Corner, Corner, 0f)).transform };
+			Obj(n + "/Location0", face, new Vector3(-Corner, -Corner, 0f)).transform,
+			Obj(n + "/Location1", face, new Vector3(Corner, -Corner, 0f)).transform,
+			Obj(n + "/Location2", face, new Vector3(Corner, Corner, 0f)).transform,
+			Obj(n + "/Location3", face, new Vector3(-Corner, Corner, 0f)).transform };
 		env.wskazowki = new Wskazowka[] { Hand(n + "/MinuteHand", face, 60f), Hand(n + "/HourHand", face, 40f) };
 		env.zegarHandlers = new ZegarHandler[0];
 		env.placeObjs = new GameObject[4];

@@ -34,11 +34,19 @@ public class SinglePlayerTests
 			Assert.Equal(clock.playerLocations[3].position, fly.transform.position);
 			Assert.Contains("[ui] TutorialArrow(Clone) in", game.Output);
 
-			int jumps = 0;
+			int jumps = 0, landsOn = -1;
 			for (int frame = 0; GameEngine.Instance.CurrentState == GameState.PLAYING && frame < 60 * 120; frame++)
 			{
+				if (landsOn >= 0 && !fly.isFlying())
+				{
+					// A hop lands on the location that the quarter it left numbers, as an online
+					// opponent's copy of the fly is sent there.
+					Assert.Equal(clock.playerLocations[landsOn].position, fly.transform.position);
+					landsOn = -1;
+				}
 				if (GameFactory.Instance.GetPlayerPoints(PlayerID.One) < 30 && !fly.isFlying() && HopIsClear(clock))
 				{
+					landsOn = fly.GetQuarter();
 					Input.PressKey(KeyCode.Space);
 					jumps++;
 				}
@@ -105,7 +113,7 @@ public class SinglePlayerTests
 
 	/// <summary>
 	/// Whether a hop now still leaves a way (waits and hops) to keep clear of the hands for the
-	/// next 1.5 s. The scene's locations are at 45, 135, 225 and 315 degrees of a hand's turn.
+	/// next 1.5 s. The scene's locations are at 135, 225, 315 and 45 degrees of a hand's turn.
 	/// </summary>
 	static bool HopIsClear(Environment clock)
 	{
@@ -114,7 +122,7 @@ public class SinglePlayerTests
 		{
 			for (int loc = 0; loc < 4; loc++)
 			{
-				alive[loc, f] = f >= Horizon || Clear(clock, 45f + 90f * loc, f * GameRun.DeltaTime)
+				alive[loc, f] = f >= Horizon || Clear(clock, 135f + 90f * loc, f * GameRun.DeltaTime)
 					&& (alive[loc, f + 1] || alive[(loc + 1) % 4, f + Hop]);
 			}
 		}
