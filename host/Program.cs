@@ -10,8 +10,8 @@ using UnityEngine;
 /// 60 a second) until the game quits, and takes commands from standard input, one a line, read on
 /// its own thread: a KeyCode name presses that key for one frame, "click NAME" clicks the named
 /// button with the mouse, "wait S" lets S seconds pass before the next line, and "quit" (or the
-/// end of input) quits as Application.Quit does. Only the game's output goes to standard output;
-/// the host's own complaints go to standard error.
+/// end of input) quits as Application.Quit does; so does Ctrl+C, the window's close. Only the
+/// game's output goes to standard output; the host's own complaints go to standard error.
 /// </summary>
 public static class Program
 {
@@ -21,6 +21,9 @@ public static class Program
 	/// Unity's default maximum delta time: a frame late by more than that counts as this long.
 	/// </summary>
 	const double MaxDeltaTime = 1.0 / 3.0;
+
+	/// <summary>Set by Ctrl+C; the frame loop then quits on its own thread.</summary>
+	static volatile bool closed;
 
 	public static int Main(string[] args)
 	{
@@ -35,6 +38,11 @@ public static class Program
 			lines.Add("quit");
 		});
 		reader.IsBackground = true;
+		Console.CancelKeyPress += (sender, e) =>
+		{
+			e.Cancel = true;
+			closed = true;
+		};
 
 		Scene.Build();
 		reader.Start();
@@ -44,6 +52,11 @@ public static class Program
 		int idleFrames = 0;
 		while (!Engine.QuitRequested)
 		{
+			if (closed)
+			{
+				Application.Quit();
+				break;
+			}
 			double now = clock.Elapsed.TotalSeconds;
 			float deltaTime = (float)Math.Min(now - last, MaxDeltaTime);
 			last = now;

@@ -4,11 +4,13 @@
 //   users/<steamid>/cloud/<name>   a user's Steam Cloud files (names escaped)
 //   inbox/<steamid>/<ticks>-<sender>-<channel>.p2p|.evt   P2P packets and lobby events for a user, read in
 //                                  name order (so in order per sender) and deleted by the user's process
-//   lobbies/<lobbyid>.json         a lobby: type, member limit, owner, members, lobby and member data
+//   lobbies/<lobbyid>.json         a lobby: type, member limit, owner, members and their processes, lobby and
+//                                  member data
 //   leaderboards/<name>.json       a leaderboard's entries
 //   locks/<name>.lock              held open with FileShare.None while a shared file is read and changed
 //   tmp/                           files are written here first, then renamed into place
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Text.Json;
@@ -67,6 +69,34 @@ namespace Steamworks
 		internal static string FileName(string name)
 		{
 			return Uri.EscapeDataString(name);
+		}
+
+		/// <summary>This process as "id start-ticks": a lobby keeps it for each member, to tell when the member's
+		/// connection is gone.</summary>
+		internal static string Connection()
+		{
+			using (Process self = Process.GetCurrentProcess())
+				return self.Id + " " + self.StartTime.ToUniversalTime().Ticks;
+		}
+
+		/// <summary>Whether the process of that connection still runs: one that has ended, or a later process
+		/// that was given its id, does not count.</summary>
+		internal static bool Connected(string connection)
+		{
+			string[] parts = connection.Split(' ');
+			try
+			{
+				using (Process process = Process.GetProcessById(int.Parse(parts[0])))
+					return Math.Abs(process.StartTime.ToUniversalTime().Ticks - long.Parse(parts[1])) < TimeSpan.TicksPerSecond;
+			}
+			catch (ArgumentException)
+			{
+				return false;
+			}
+			catch (InvalidOperationException)
+			{
+				return false;
+			}
 		}
 
 		/// <summary>Waits until no other process (or caller) holds the named lock; dispose to release.</summary>

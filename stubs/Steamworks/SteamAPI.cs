@@ -30,12 +30,14 @@ namespace Steamworks
 			return true;
 		}
 
-		/// <summary>Reads what the folder holds for this user, then delivers every callback and call result
-		/// queued before this call; those queued while delivering wait for the next call.</summary>
+		/// <summary>Reads what the folder holds for this user and drops the members gone from its lobbies, then
+		/// delivers every callback and call result queued before this call; those queued while delivering wait
+		/// for the next call.</summary>
 		public static void RunCallbacks()
 		{
 			if (!running) return;
 			Server.Receive();
+			SteamMatchmaking.DropDisconnected();
 			List<Action> due = queue;
 			queue = new List<Action>();
 			foreach (Action deliver in due) deliver();

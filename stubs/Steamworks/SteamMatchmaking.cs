@@ -1,6 +1,7 @@
 // Stand-in for Steamworks.NET's SteamMatchmaking (Steam's lobbies). A lobby is a file in the shared folder,
 // changed under its lock; each change is announced to the members through their inboxes
-// (LobbyChatUpdate_t for members entering and leaving, LobbyDataUpdate_t for lobby and member data).
+// (LobbyChatUpdate_t for members entering, leaving and disconnecting, LobbyDataUpdate_t for lobby and
+// member data). A member whose process has ended is dropped, as Steam drops a client whose connection is gone.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +19,7 @@ namespace Steamworks
 		public List<ulong> Members { get; set; } = new List<ulong>();
 		public Dictionary<string, string> Data { get; set; } = new Dictionary<string, string>();
 		public Dictionary<ulong, Dictionary<string, string>> MemberData { get; set; } = new Dictionary<ulong, Dictionary<string, string>>();
+		public Dictionary<ulong, string> Connections { get; set; } = new Dictionary<ulong, string>();
 	}
 
 	public static class SteamMatchmaking
@@ -57,6 +59,7 @@ namespace Steamworks
 			CSteamID me = Server.User;
 			LobbyRecord record = new LobbyRecord { Created = DateTime.UtcNow.Ticks, Type = eLobbyType, Limit = cMaxMembers, Owner = me.m_SteamID };
 			record.Members.Add(me.m_SteamID);
+			record.Connections[me.m_SteamID] = Server.Connection();
 			// Lobby ids look like Steam's: chat account type, lobby instance, a random account number.
 			while (record.Id == 0)
 			{
@@ -97,7 +100,7 @@ namespace Steamworks
 			List<LobbyRecord> found = new List<LobbyRecord>();
 			foreach (string file in Directory.GetFiles(Server.Folder("lobbies"), "*.json"))
 			{
-				LobbyRecord record = Server.ReadJson<LobbyRecord>(file);
+				LobbyRecord record = LoadConnected(ulong.Parse(Path.GetFileNameWithoutExtension(file)));
 				if (record == null || record.Type != ELobbyType.k_ELobbyTypePublic || record.Members.Count >= record.Limit) continue;
 				bool matches = true;
 				foreach (KeyValuePair<string, string> filter in stringFilters)
@@ -129,6 +132,7 @@ namespace Steamworks
 			using (Lock(steamIDLobby.m_SteamID))
 			{
 				LobbyRecord record = Load(steamIDLobby);
+				if (record != null) record = DropDisconnected(record);
 				if (record == null)
 				{
 					response = EChatRoomEnterResponse.k_EChatRoomEnterResponseDoesntExist;
@@ -142,6 +146,7 @@ namespace Steamworks
 					else
 					{
 						record.Members.Add(me.m_SteamID);
+						record.Connections[me.m_SteamID] = Server.Connection();
 						Server.WriteJson(PathOf(record.Id), record);
 						Announce(record, string.Format("chat {0} {1} {2}", record.Id, me, (uint)EChatMemberStateChange.k_EChatMemberStateChangeEntered), false);
 					}
@@ -151,26 +156,72 @@ namespace Steamworks
 			return SteamAPI.PostResult(new LobbyEnter_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_EChatRoomEnterResponse = (uint)response });
 		}
 
-		/// <summary>Leaves the lobby and announces it to the members left; the owner's role passes to the next
-		/// member, and a lobby left empty is removed.</summary>
+		/// <summary>Leaves the lobby and announces it to the members left.</summary>
 		public static void LeaveLobby(CSteamID steamIDLobby)
 		{
-			CSteamID me = Server.User;
+			ulong me = Server.User.m_SteamID;
 			entered.Remove(steamIDLobby.m_SteamID);
 			using (Lock(steamIDLobby.m_SteamID))
 			{
 				LobbyRecord record = Load(steamIDLobby);
-				if (record == null || !record.Members.Remove(me.m_SteamID)) return;
-				record.MemberData.Remove(me.m_SteamID);
-				if (record.Members.Count == 0)
-				{
-					File.Delete(PathOf(record.Id));
-					return;
-				}
-				if (record.Owner == me.m_SteamID) record.Owner = record.Members[0];
-				Server.WriteJson(PathOf(record.Id), record);
-				Announce(record, string.Format("chat {0} {1} {2}", record.Id, me, (uint)EChatMemberStateChange.k_EChatMemberStateChangeLeft), false);
+				if (record != null && record.Members.Contains(me)) Remove(record, me, EChatMemberStateChange.k_EChatMemberStateChangeLeft, false);
 			}
+		}
+
+		/// <summary>Takes the member out of the lobby and announces the change to the members left (and to the
+		/// caller, when asked); the owner's role passes to the next member, and a lobby left empty is removed.
+		/// Under the lobby's lock; the lobby as it is now, null once it is removed.</summary>
+		static LobbyRecord Remove(LobbyRecord record, ulong member, EChatMemberStateChange change, bool toMe)
+		{
+			record.Members.Remove(member);
+			record.MemberData.Remove(member);
+			record.Connections.Remove(member);
+			if (record.Members.Count == 0)
+			{
+				File.Delete(PathOf(record.Id));
+				return null;
+			}
+			if (record.Owner == member) record.Owner = record.Members[0];
+			Server.WriteJson(PathOf(record.Id), record);
+			Announce(record, string.Format("chat {0} {1} {2}", record.Id, member, (uint)change), toMe);
+			return record;
+		}
+
+		/// <summary>Drops the members whose process has ended, as disconnected. Under the lobby's lock; the lobby
+		/// as it is now, null once it is removed.</summary>
+		static LobbyRecord DropDisconnected(LobbyRecord record)
+		{
+			foreach (ulong member in record.Members.ToArray())
+			{
+				if (record != null && !Connected(record, member))
+					record = Remove(record, member, EChatMemberStateChange.k_EChatMemberStateChangeDisconnected, true);
+			}
+			return record;
+		}
+
+		/// <summary>Whether the member's process still runs (a member kept without one is gone).</summary>
+		static bool Connected(LobbyRecord record, ulong member)
+		{
+			string connection;
+			return record.Connections.TryGetValue(member, out connection) && Server.Connected(connection);
+		}
+
+		/// <summary>The lobby, null when there is none, once the members whose process has ended are dropped.</summary>
+		static LobbyRecord LoadConnected(ulong lobby)
+		{
+			LobbyRecord record = Load(new CSteamID(lobby));
+			if (record == null || record.Members.TrueForAll(member => Connected(record, member))) return record;
+			using (Lock(lobby))
+			{
+				record = Load(new CSteamID(lobby));
+				return record == null ? null : DropDisconnected(record);
+			}
+		}
+
+		/// <summary>Drops the members gone from the lobbies this session is in; RunCallbacks calls it.</summary>
+		internal static void DropDisconnected()
+		{
+			foreach (ulong lobby in entered) LoadConnected(lobby);
 		}
 
 		/// <summary>The owner can change the lobby's type; a lobby that is not public is not listed.</summary>
