@@ -54,6 +54,13 @@ public class GameRun : System.IDisposable
 		return clicked;
 	}
 
+	/// <summary>The text last shown on the named text.</summary>
+	public string Text(string name)
+	{
+		string prefix = "[text] " + name + ": ";
+		return Output.FindLast(line => line.StartsWith(prefix))?.Substring(prefix.Length);
+	}
+
 	public bool Focused(string button)
 	{
 		return Scene.Find(button).GetComponent<FocusedButton>().IsFocused();

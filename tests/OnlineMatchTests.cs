@@ -144,7 +144,7 @@ public class OnlineMatchTests
 			game.Frames(5);
 			Assert.Equal(ClientState.SearchingLobby, MultiplayerClientState.ClientState);
 			game.Seconds(4.5f);
-			Assert.Equal("[text] StatusPanel/Status/Message: SEARCHING GAME", game.Output.FindLast(line => line.StartsWith("[text] StatusPanel/Status/Message")));
+			Assert.Equal("SEARCHING GAME", game.Text("StatusPanel/Status/Message"));
 			Assert.True(game.Click("StatusPanel/Back"));
 			Assert.Equal(ClientState.None, MultiplayerClientState.ClientState);
 		}

@@ -79,18 +79,12 @@ public class StatisticsAndExitTests
 				Won(game, 1);
 			}
 			Assert.True(Scene.Find("MenuAvatar/Rank").activeSelf);
-			Assert.Equal("6250", LastShown(game, "MenuAvatar/Skill"));
-			Assert.Equal("2", LastShown(game, "MenuAvatar/Rank"));
+			Assert.Equal("6250", game.Text("MenuAvatar/Skill"));
+			Assert.Equal("2", game.Text("MenuAvatar/Rank"));
 			Won(game, 1);
-			Assert.Equal("6300", LastShown(game, "MenuAvatar/Skill"));
-			Assert.Equal("1", LastShown(game, "MenuAvatar/Rank"));
+			Assert.Equal("6300", game.Text("MenuAvatar/Skill"));
+			Assert.Equal("1", game.Text("MenuAvatar/Rank"));
 		}
-	}
-
-	static string LastShown(GameRun game, string text)
-	{
-		string prefix = "[text] " + text + ": ";
-		return game.Output.FindLast(line => line.StartsWith(prefix))?.Substring(prefix.Length);
 	}
 
 	/// <summary>The rating changes of won matches (50 points each, without known opponents).</summary>
