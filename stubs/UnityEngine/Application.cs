@@ -87,8 +87,6 @@ namespace UnityEngine
 
 		public static void SetString(string key, string value) { Values[key] = value; }
 
-		public static void DeleteKey(string key) { Values.Remove(key); }
-
 		/// <summary>Writes the values out, through a temporary file.</summary>
 		public static void Save()
 		{

@@ -75,10 +75,6 @@ namespace UnityEngine
 			parentTransform = null;
 		}
 
-		public int childCount { get { return children.Count; } }
-
-		public Transform GetChild(int index) { return children[index]; }
-
 		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
 		/// <summary>Rotates by the Euler angles in local space.</summary>
