@@ -329,7 +329,7 @@ public class Environment : MonoBehaviour {
         if (jumpQueue.Count > 0 && !currentPlayer.isDead() && !currentPlayer.isFlying())
         {
             jumpQueue.RemoveAt(0);
-            this.handlePress(Direction.LEFT);
+            this.handleFakePress();
         }
     }
 

@@ -184,7 +184,8 @@ public class GameFactory
 
 
             for (int i = dieOrder.Count - 1; i >= 0; i--)
-                result.Add(dieOrder[i]);
+                if (!result.Contains(dieOrder[i]))
+                    result.Add(dieOrder[i]);
         }
         else
         {

@@ -217,11 +217,11 @@ public static class LobbyMembersManager
 	{
 		for (int i = 1; i < (lobbyMemberByIds.Count - 1); i++)
 		{
-			//Checks that we have at least one empty slot
-			if (lobbyMemberByIds[i] <= 0)
+			//Fills an empty slot from the next seats until one of them holds a member
+			for (int j = i + 1; lobbyMemberByIds[i] <= 0 && j < lobbyMemberByIds.Count; j++)
 			{
-				lobbyMemberByIds[i] = lobbyMemberByIds[i + 1];
-				lobbyMemberByIds[i + 1] = 0;
+				lobbyMemberByIds[i] = lobbyMemberByIds[j];
+				lobbyMemberByIds[j] = 0;
 			}
 		}
 

@@ -21,6 +21,6 @@ public class LobbyTimerText : MonoBehaviour {
     /// </summary>
     public void UpdateTimer(float value){
         timerText[0].Text = string.Format("{0:00}", Mathf.FloorToInt(value));
-        timerText[1].Text = string.Format("{0:00}", (value%1f)*100f);
+        timerText[1].Text = string.Format("{0:00}", Mathf.FloorToInt((value%1f)*100f));
     }
 }

@@ -1586,14 +1586,18 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
                         OnMemberLeftInGame(member, steamId);
                         break;
 
-                    // member may be null here, and it is then dereferenced.
+                    // member is null when it left before being registered; it has no avatar then.
                     default:
                         gameInProgess = false;
-                        AvatarsManager.Instance.HideAvatar(member.playerId);
-                        OnlineSelectScreen.Instance.OnMemberLeft(member.playerId);
+                        if (member != null)
+                        {
+                            AvatarsManager.Instance.HideAvatar(member.playerId);
+                            OnlineSelectScreen.Instance.OnMemberLeft(member.playerId);
+                        }
                         if (ClientState == ClientState.Presentation)
                             seedValid = false;
-                        AvatarsManager.Instance.HideAvatar(member.playerId);
+                        if (member != null)
+                            AvatarsManager.Instance.HideAvatar(member.playerId);
                         OnMemberLeft(member, steamId);
                         StopTimer(LobbyTimerType.KickTimer);
                         if (GetNumLobbyMembers() > 1)
@@ -2126,7 +2130,11 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
     public void ExitFromGame()
     {
         if (gameInProgess)
+        {
+            // As on quitting, Player Two is set as winner so the loss branch can look up a skill.
+            winnerId = (int)PlayerID.Two;
             CalculateEloChange(false, 2); // Elo is decreased twice as much
+        }
     }
 
     public void CalculateEloChange(bool win, int mult = 1)

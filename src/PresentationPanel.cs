@@ -73,9 +73,8 @@ public class PresentationPanel : MonoBehaviour
 			//check for 15 seconds timeout for receiving lobby member msg
 			if (currTime > 15f)
 			{
-				//weird, but let's just force the presentation start to display just avatar name tag
+				//weird, but let's just force the presentation start (after the loop) to display just avatar name tag
 				Debug.LogWarning("TimeOut! Failed to refresh lobby member!");
-				PresentationManager.Instance.OnOpponentDataReceived(this.steamId);
 				break;
 			}
 			if (!exit)

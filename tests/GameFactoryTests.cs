@@ -60,4 +60,19 @@ public class GameFactoryTests
 		game.SetPlayerWins(PlayerID.Three, 1);
 		Assert.Equal(new[] { 1, 2, 0 }, game.GetPlayerResultList());
 	}
+
+	[Fact]
+	public void OnlinePlacesListTheReportedWinnerOnceEvenWhenItDiedToo()
+	{
+		using (new GameRun())
+		{
+			GameEngine.Instance.GameMode = GameMode.MultiPlayer_Online;
+			GameFactory game = new GameFactory();
+			game.StartNewGame(2);
+			// No round reported yet: the winner is seat 0, which then dies just after the other.
+			game.PlayerDied(PlayerID.Two);
+			game.PlayerDied(PlayerID.One);
+			Assert.Equal(new[] { 0, 1 }, game.GetPlayerPlaceList());
+		}
+	}
 }

@@ -7,7 +7,8 @@ using Xunit;
 
 /// <summary>
 /// Online play over the Steam stand-in: two host processes, Alice and Bob, share one Steam folder and
-/// play a round; an invited player whose lobby is gone goes on searching.
+/// play a round; an invited player whose lobby is gone goes on searching; an opponent's hop that
+/// arrives mid-flight is played later; a member who leaves before being seated is let go.
 /// </summary>
 public class OnlineMatchTests
 {
@@ -147,6 +148,48 @@ public class OnlineMatchTests
 			Assert.Equal("SEARCHING GAME", game.Text("StatusPanel/Status/Message"));
 			Assert.True(game.Click("StatusPanel/Back"));
 			Assert.Equal(ClientState.None, MultiplayerClientState.ClientState);
+		}
+	}
+
+	[Fact]
+	public void OpponentHopThatArrivesMidFlightIsPlayedLaterAndTheNextStillLands()
+	{
+		using (GameRun game = new GameRun())
+		{
+			GameEngine.Instance.GameMode = GameMode.MultiPlayer_Online;
+			GameEngine.Instance.InitOnlineMultiPlayerEnvironment(2);
+			Environment clock = EnvironmentFactory.GetEnvironment(PlayerID.Two);
+			Player fly = PlayerFactory.GetPlayer(PlayerID.Two);
+			GameEngine.Instance.FakePlayerJump(PlayerID.Two, 0, 1);
+			game.Frames(2);
+			// The opponent's next hop comes in while its fly is still in the air: it is played on landing.
+			Assert.True(fly.isFlying());
+			GameEngine.Instance.FakePlayerJump(PlayerID.Two, 1, 2);
+			game.Seconds(1);
+			Assert.Equal(clock.playerLocations[1].position, fly.transform.position);
+
+			GameEngine.Instance.FakePlayerJump(PlayerID.Two, 2, 3);
+			game.Seconds(1);
+			Assert.Equal(clock.playerLocations[2].position, fly.transform.position);
+		}
+	}
+
+	[Fact]
+	public void MemberWhoLeavesTheSelectScreenBeforeBeingSeatedRestartsTheOwnersSearchTimer()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Click("MainScreen/Multiplayer"));
+			Assert.True(game.Click("MultiMenu/CreateGame"));
+			// The owner alone looks for another lobby every 4 s; halfway there, Steam reports a
+			// member gone whose data never arrived.
+			UIProgressBar search = Scene.Find("Multiplayer/Status").GetComponent<UIProgressBar>();
+			for (int i = 0; i < 300 && search.Value < 0.5f; i++) game.Frames(1);
+			MultiplayerManager.Instance.MemberLeft(12345UL);
+			game.Frames(2);
+			Assert.InRange(search.Value, 0f, 0.1f);
+			Assert.Equal(ScreenType.ONLINE_SELECT, GUIController.Instance.getCurrentState());
+			Assert.Equal(ClientState.WaitingForOpponent, MultiplayerClientState.ClientState);
 		}
 	}
 }
