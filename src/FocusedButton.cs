@@ -38,16 +38,16 @@ public class FocusedButton : MonoBehaviour
 	
 	public FocusedButton GetNextButton(Direction dir)
 	{
-		FocusedButton nextBtn = CheckButton(this, this, dir);
+		FocusedButton nextBtn = CheckButton(this, this, dir, new List<FocusedButton>());
 		return nextBtn;
 	}
 	
 	/// <summary>
 	/// Follows links in one direction past inactive buttons. Returns null on a missing link or if
-	/// the chain leads back to the start, so a closed loop of disabled buttons cannot recurse
-	/// forever.
+	/// the chain leads back to the start or to a button it has passed, so a closed loop of disabled
+	/// buttons cannot recurse forever.
 	/// </summary>
-	private FocusedButton CheckButton(FocusedButton startBtn, FocusedButton focusBtn, Direction dir)
+	private FocusedButton CheckButton(FocusedButton startBtn, FocusedButton focusBtn, Direction dir, List<FocusedButton> passed)
 	{
 		FocusedButton nextBtn = null;
 		if (focusBtn == null)
@@ -55,7 +55,7 @@ public class FocusedButton : MonoBehaviour
 			return null;
 		}
 		nextBtn = focusBtn.focusDirection[(int)dir];	
-		if (startBtn == nextBtn)
+		if (startBtn == nextBtn || passed.Contains(nextBtn))
 		{
 			return null;
 		}
@@ -63,7 +63,8 @@ public class FocusedButton : MonoBehaviour
 		{
 			if (nextBtn.IsEnabled() == false)
 			{
-				nextBtn = CheckButton(startBtn, nextBtn, dir);
+				passed.Add(nextBtn);
+				nextBtn = CheckButton(startBtn, nextBtn, dir, passed);
 			}
 			return nextBtn;
 		}		

@@ -63,8 +63,7 @@ public class MouseInputHandler : InputHandler
    	public override bool upPressed()
     {
         if (Input.GetMouseButtonDown(0)) {
-            // These compare x against half the height, as written.
-            if (Input.mousePosition.x >= halfH) {
+            if (Input.mousePosition.y >= halfH) {
                 return  true;
             }
         }
@@ -74,7 +73,7 @@ public class MouseInputHandler : InputHandler
     public override bool downPressed()
     {
         if (Input.GetMouseButtonDown(0)) {
-            if (Input.mousePosition.x <=halfH) {
+            if (Input.mousePosition.y <=halfH) {
                 return  true;
             }
         }
@@ -84,10 +83,11 @@ public class MouseInputHandler : InputHandler
    
     public override bool rightHold()
     {
-        // Unlike leftHold, this has no top-part limit.
         if (Input.GetMouseButton(0)) {
             if (Input.mousePosition.x >= halfW) {
-                return  true;
+				if(Input.mousePosition.y < topPart){
+                	return  true;
+				}
             }
         }
         return false;

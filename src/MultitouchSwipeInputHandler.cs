@@ -61,6 +61,7 @@ public class MultitouchSwipeInputHandler : MonoBehaviour
 							touches[k].fingerId = Input.touches[i].fingerId;
 							touches[k].currentState = MultiSwipeState.PRESSED;
 							currentFingers = 2;
+							break;
 						}
 						k ++;
 					}
@@ -154,6 +155,8 @@ public class MultitouchSwipeInputHandler : MonoBehaviour
 			touches[i].currentState = MultiSwipeState.NONE;
 		}
 		currentFingers = 0;
+		// A block still pending is replaced, so input stays ignored for the whole timeout.
+		StopAllCoroutines();
 		StartCoroutine(scheduledUnlock(lockTimeout));
 	}
 	
