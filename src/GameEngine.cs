@@ -244,10 +244,9 @@ public class GameEngine : MonoBehaviour {
 	}
 	
 	protected AudioClip getRandomClip(AudioClip[] clps){
-		// Picks an index in 0..Length-1; Random.value can return 1.0, so a result equal to Length
-		// is possible. If the pick matches the previous one it moves to the next index, wrapping
-		// to 0; with 4 clips, a repeat of 3 becomes 0.
-		int rnd = (int) (UnityEngine.Random.value * clps.Length);
+		// Picks an index in 0..Length-1. If the pick matches the previous one it moves to the next
+		// index, wrapping to 0; with 4 clips, a repeat of 3 becomes 0.
+		int rnd = UnityEngine.Random.Range(0, clps.Length);
 		// prevAudioInd is shared by jump and splat clips, so the no-repeat rule compares against
 		// whichever sound played last, not the last clip from the same array.
 		if (rnd == prevAudioInd){

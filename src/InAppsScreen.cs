@@ -18,7 +18,7 @@ public class InAppsScreen : GameScreen
 		{
 			// Index 3 must be the close button in the buttons list; it gets focus only when it is
 			// shown with a status.
-			this.setFocus(3);	
+			this.setFocusOver(3);	
 		}
 	}
 	

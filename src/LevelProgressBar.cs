@@ -14,6 +14,7 @@ public class LevelProgressBar : MonoBehaviour{
     private float endExp;
 
     private float currExp;
+    private int shownLevel;
 
     private float expSpeed = 40f;
 		
@@ -79,6 +80,7 @@ public class LevelProgressBar : MonoBehaviour{
         progressBar.Value = SaveManager.GetLevelProgress();
         // currExp is the bar fill on a 0..100 scale, so a progress of 0.4 gives 40.
         currExp = progressBar.Value * 100f;
+        shownLevel = SaveManager.GetCurrentLevel();
         SaveManager.SetFloatValue(FloatKeys.Experience, SaveManager.GetFloatValue(FloatKeys.Experience, 0f) + exp);
     }
 	
@@ -131,10 +133,10 @@ public class LevelProgressBar : MonoBehaviour{
                 // sprite moves from the old level's item to the new one.
                 if (currExp > 100f) {
                     currExp -= 100f;
-                    int curLevel = SaveManager.GetCurrentLevel();
+                    int curLevel = ++shownLevel;
 
-                    // At this point the saved level is already the new one, so curLevel - 1 is the
-                    // item that was just unlocked.
+                    // curLevel is the level the bar has just reached, so curLevel - 1 is the item
+                    // that was just unlocked.
                     nextItemSprites[curLevel - 1].SetActive(false);
 
                     if (curLevel < SaveManager.MaxLevel) {

@@ -19,6 +19,8 @@ public class MovingObject : MonoBehaviour {
 
 	// Use this for initialization
 	void Awake () {
+		// The first leg runs from first to second, which is the goUp leg.
+		goUp = true;
 		stTr = firstTransform;
 		destTr = secondTransform;
 	}

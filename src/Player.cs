@@ -78,6 +78,8 @@ public class Player : MonoBehaviour {
 		for (int i = 0; i<cols.Length; i++){
 			cols[i].enabled = false;
 		}
+		foreach (Collider2D col in GetComponentsInChildren<Collider2D>())
+			col.enabled = false;
 	}
 	public void EnableColliders(){
 		collidersDisabled = false;
@@ -85,6 +87,8 @@ public class Player : MonoBehaviour {
 		for (int i = 0; i<cols.Length; i++){
 			cols[i].enabled = true;
 		}
+		foreach (Collider2D col in GetComponentsInChildren<Collider2D>())
+			col.enabled = true;
 	}
 	public PlayerID PlayerID{
 		get{

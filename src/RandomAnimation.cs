@@ -42,9 +42,7 @@ public class RandomAnimation : MonoBehaviour
 		
 			setTimeout();
 			
-			// Random.value can reach 1, which would give sprites.Length; the modulo below does not
-			// catch that case.
-			int ind = (int)(Random.value * sprites.Length);
+			int ind = Random.Range(0, sprites.Length);
 			
 			// Avoids picking the same sprite twice in a row when more than one is available.
 			if(ind == lastInd) ind = (ind + 1) % sprites.Length;

@@ -216,7 +216,7 @@ public class ScrollableGridTab : ScrollableShopTab
             curc--;
         }
 
-        if (curc == totalColumns - 1)
+        if (curc == totalColumns - 2)
         {
             curc--;
         }

@@ -117,8 +117,8 @@ public class ScrollableShopTab : ShopTab
 				aligning = false;
 			}else if(Input.GetMouseButton(0)){
 				touchPos = guiCamera.ScreenToWorldPoint(Input.mousePosition);
-				// Once scrolling is set it stays set, so a drag that crosses minScrollDelta keeps
-				// moving even if it comes back near the press point.
+				// Once scrolling is set it stays set until the release, so a drag that crosses
+				// minScrollDelta keeps moving even if it comes back near the press point.
 				if(scrolling || Mathf.Abs(touchPos.x - pressPos.x) > minScrollDelta){
 					scrolling = true;
 				
@@ -137,7 +137,7 @@ public class ScrollableShopTab : ShopTab
 				 	checkFocus();
 				}
 			}else if (Input.GetMouseButtonUp(0)) {
-				
+				scrolling = false;
 				align();
 			}
 		}
@@ -236,7 +236,7 @@ public class ScrollableShopTab : ShopTab
 		for(int i = 0; i < shopItems.Count; i++){
 			// Ties keep the earlier item, because the comparison is strict.
 			if(Mathf.Abs(shopItems[i].transform.position.x - scrollingStart.position.x) < minDif){
-				minDif = Mathf.Abs(shopItems[i].transform.position.x);
+				minDif = Mathf.Abs(shopItems[i].transform.position.x - scrollingStart.position.x);
 				elementToFocus = shopItems[i];
 			}
 		}

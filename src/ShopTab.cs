@@ -110,9 +110,8 @@ public class ShopTab : MonoBehaviour
 		
 		Debug.Log("Randoming from: " + objects.Count);
 		
-		// Random.value can return 1, which would make the index equal to Count. An empty match
-		// list also makes objects[0] throw.
-		int random = (int)(UnityEngine.Random.value * objects.Count);
+		// An empty match list makes objects[0] throw.
+		int random = UnityEngine.Random.Range(0, objects.Count);
 		
 		return objects[random];
 	}
@@ -123,7 +122,7 @@ public class ShopTab : MonoBehaviour
 			objects.Add(shopItems[i].getItem().playerPrefab);
 		}
 		
-		int random = (int)(UnityEngine.Random.value * objects.Count);
+		int random = UnityEngine.Random.Range(0, objects.Count);
 		
 		return objects[random];
 	}

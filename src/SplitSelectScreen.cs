@@ -107,11 +107,12 @@ public class SplitSelectScreen : GameScreen
                 continue;
             }
 
-            // Start confirms the choice; direction input on the same frame is still read below.
+            // Start confirms the choice; direction input on the same frame is then ignored.
             bool keyPressed = InputHandlerManager.Instance.StartPressed((PlayerID)i);
             if (keyPressed)
             {
                 splitFlyPreview[i].OnReady();
+                continue;
             }
 
             bool[] directions = new bool[4];

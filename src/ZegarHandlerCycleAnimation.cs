@@ -29,7 +29,7 @@ public class ZegarHandlerCycleAnimation : ZegarHandler {
 			}
 
 			int numOfAnims = (int)(Random.value*(maxAnims - minAnims) + minAnims);
-			sprite.textureAnimations[0].loopCycles = numOfAnims;
+			sprite.textureAnimations[animationIndex].loopCycles = numOfAnims;
 			sprite.PlayAnim(animationIndex);
 			if(clp != null && src != null){
 				src.clip = clp;
