@@ -221,10 +221,10 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
         lobbyTimers.Add(LobbyTimerType.SearchGame, new LobbyTimer(LobbyTimerType.SearchGame, 4, OnLobbyTimer));
         lobbyTimers.Add(LobbyTimerType.KickTimer, new LobbyTimer(LobbyTimerType.KickTimer, 10, OnLobbyTimer));
         // Check if I was invited to a lobby
-        ulong wasInvited = WasInvitedToLobby();
-        if (wasInvited > 0)
+        ulong invitedLobbyId = WasInvitedToLobby();
+        if (invitedLobbyId > 0)
         {
-            StartCoroutine(WasInvited(wasInvited));
+            StartCoroutine(WasInvited(invitedLobbyId));
         }
     }
 
@@ -322,7 +322,7 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
         else
             ClientState = ClientState.WaitingForOpponent;
 
-        bool state = true;
+        bool allReady = true;
         foreach (LobbyMember member in LobbyMembersManager.LobbyMembers.Values)
         {
             if (member != null)
@@ -333,13 +333,13 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
                 if (member.ready)
                     ReplaceCharacter(member.playerId, member.charId);
                 else
-                    state = false;
+                    allReady = false;
 
                 ChangePlayerReadyState(playerId, member.ready);
             }
         }
         // The kick countdown display resumes where it was if someone is still not ready.
-        if (!state && lobbyTimers[LobbyTimerType.KickTimer].IsActive())
+        if (!allReady && lobbyTimers[LobbyTimerType.KickTimer].IsActive())
             StartTextTimers(lobbyTimers[LobbyTimerType.KickTimer].CurrentTime());
         CheckAllPlayersReady();
     }
