@@ -1495,7 +1495,7 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
     {
         // The seed is the clock ticks reduced modulo int.MaxValue. The result is non-negative, so
         // the cast to int cannot overflow.
-        return (int)(System.DateTime.Now.Ticks % 2147483647);
+        return (int)(System.DateTime.Now.Ticks % int.MaxValue);
     }
 
     public void RandomNewSeed()
