@@ -907,8 +907,8 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
                 member.skill = skill;
                 member.rank = rank;
             }
-            AvatarsManager.Instance.UpdateAvatarRank(0, rank);
-            AvatarsManager.Instance.UpdateAvatarSkill(0, skill);
+            AvatarsManager.Instance.UpdateAvatarRank((int)PlayerID.One, rank);
+            AvatarsManager.Instance.UpdateAvatarSkill((int)PlayerID.One, skill);
         }
     }
 
@@ -962,7 +962,7 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
         if (stopAllCourtines)
             AvatarsManager.Instance.HideOtherAvatars();
 
-        AvatarsManager.Instance.SetAvatarBorderColor(0, BorderColorType.Yellow);
+        AvatarsManager.Instance.SetAvatarBorderColor((int)PlayerID.One, BorderColorType.Yellow);
 
         GameEngine.Instance.SetNetworkClient(null);
         StopAllTimers();
@@ -1086,7 +1086,7 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
     {
         // Readiness is cleared before each environment load so every round needs a fresh ready.
         UpdateLobbyMemberReadyData(false);
-        OnlineEndScreen.Instance.SetPlayerReady(0, false);
+        OnlineEndScreen.Instance.SetPlayerReady((int)PlayerID.One, false);
         // Empty seats get member ids only at the start of the match, not between rounds.
         if (GameFactory.Instance.CurrentRound() == 0)
             LobbyMembersManager.UpdateEmptyLobbyMemberIds();
@@ -1551,7 +1551,7 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
             if (steamId != steamNetwork.GetSteamID())
             {
                 LobbyMember member = LobbyMembersManager.GetLobbyMember(steamId);
-                PlaySFX(0, 0);
+                PlaySFX((int)PlayerID.One, 0);
 
                 PresentationManager.Instance.WaitForOpponentData(steamId);
             }
@@ -1575,7 +1575,7 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
             LobbyMember member = LobbyMembersManager.GetLobbyMember(steamId);
             if (member != null)
             {
-                PlaySFX(0, 1);
+                PlaySFX((int)PlayerID.One, 1);
             }
 
             if (GUIController.Instance.getCurrentState() == ScreenType.ONLINE_SELECT)
@@ -1888,7 +1888,7 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
     {
         SendJumpMessage();
         // id 0 is the local player; its jump is already animated, so no message is needed.
-        OnPlayerJump(0, null);
+        OnPlayerJump((int)PlayerID.One, null);
     }
 
     private void OnPlayerJump(int playerId, PlayerJumpMessage msg)
@@ -1904,7 +1904,7 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
     {
         SendDeathMessage(speed);
         ClientState = ClientState.Died;
-        OnPlayerDied(0, steamNetwork.GetSteamID(), speed, true, false);
+        OnPlayerDied((int)PlayerID.One, steamNetwork.GetSteamID(), speed, true, false);
     }
 
     private void ForcePlayerDied(ulong steamId)
@@ -1912,7 +1912,7 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
         LobbyMember member = LobbyMembersManager.GetLobbyMember(steamId);
         if (member != null)
         {
-            if (member.playerId == 0)
+            if (member.playerId == (int)PlayerID.One)
             {
                 ClientState = ClientState.Died;
                 SaveManager.UpdateStat(StatisticID.TotalDeaths, 1);
@@ -1934,7 +1934,7 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
                 ClientState != ClientState.RestartingScene &&
                 ClientState != ClientState.WarmupLevel)
             {
-                if (playerId == 0)
+                if (playerId == (int)PlayerID.One)
                     GameEngine.Instance.OnOnlineFakePlayerDied(false);
                 else
                     GameEngine.Instance.FakePlayerDied((PlayerID)playerId, speed);
@@ -2015,7 +2015,7 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
     public void OnGameEnd(ulong winnerSteamId, short points)
     {
         // An unknown winner steam id falls back to player 0, the local player.
-        winnerId = 0;
+        winnerId = (int)PlayerID.One;
         if (LobbyMembersManager.LobbyMembers.ContainsKey(winnerSteamId))
         {
             winnerId = LobbyMembersManager.LobbyMembers[winnerSteamId].playerId;
@@ -2172,8 +2172,8 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
             // With no remote skills known, both sides are set to the local skill. The expected
             // score is then 0.5, so a result is worth ±50.
             skillDictionary.Clear();
-            skillDictionary.Add(0, averageLocalSkill);
-            skillDictionary.Add(1, averageLocalSkill);
+            skillDictionary.Add((int)PlayerID.One, averageLocalSkill);
+            skillDictionary.Add((int)PlayerID.Two, averageLocalSkill);
         }
 
         // Calculate only for the winner player...
@@ -2341,7 +2341,7 @@ public class MultiplayerManager : MonoBehaviour, INetworkClient
         {
             imLobbyOwner = false;
             currSeed = seed;
-            PlaySFX(0, 0);
+            PlaySFX((int)PlayerID.One, 0);
             UpdateSeed(currSeed);
             UpdateStatusMessage("WAITING", true, 0.0f);
             foreach (LobbyMember member in LobbyMembersManager.LobbyMembers.Values)
