@@ -150,7 +150,6 @@ public class GameFactory
 
     public float GetProgress(PlayerID playerId)
     {
-        float f = 0.5f;
         int points = this.GetPlayerPoints(playerId);
         int otherMax = 0;
         for (int i = 0; i < this.PlayersCount; i++)
@@ -163,8 +162,7 @@ public class GameFactory
         // more, and 0.5 when level. Example: 20 points against 26 gives 0.25.
         int max = points + 12;
         int min = points - 12;
-        f = Mathf.Lerp(0f, 1f, Mathf.InverseLerp(max, min, otherMax));
-        return f;
+        return Mathf.Lerp(0f, 1f, Mathf.InverseLerp(max, min, otherMax));
     }
 
     public List<int> GetPlayerPlaceList()
