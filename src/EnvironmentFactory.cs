@@ -37,8 +37,8 @@ public class EnvironmentFactory : MonoBehaviour {
             GameObject.Destroy(currentPlayerEnvironments[playerID].gameObject);
         }
 
-        GameObject env1 = (GameObject)GameObject.Instantiate(GetPlayerPrefab(clockId), Vector3.zero, Quaternion.identity);
-        currentPlayerEnvironments[playerID] = env1.GetComponent<Environment>();
+        GameObject environmentObject = (GameObject)GameObject.Instantiate(GetPlayerPrefab(clockId), Vector3.zero, Quaternion.identity);
+        currentPlayerEnvironments[playerID] = environmentObject.GetComponent<Environment>();
         // PlayerID must be set before init, because orientation and position depend on it.
         currentPlayerEnvironments[playerID].PlayerID = playerID;
         return currentPlayerEnvironments[playerID];
@@ -51,8 +51,8 @@ public class EnvironmentFactory : MonoBehaviour {
 
         // -1 picks one of background prefabs 0 to 5 at random. The upper bound of Range is
         // exclusive.
-        int count = UnityEngine.Random.Range(0, 6);
-        return GameEngine.Instance.shopScreen.getPrefab(ItemType.BACKGROUND, count);
+        int backgroundId = UnityEngine.Random.Range(0, 6);
+        return GameEngine.Instance.shopScreen.getPrefab(ItemType.BACKGROUND, backgroundId);
 
     }
 
