@@ -283,23 +283,23 @@ public class Environment : MonoBehaviour {
                 {
                     // Four quadrants: One top left, Two top right, Three bottom left, Four bottom
                     // right.
-                    Vector3 debug_pos = Vector3.zero;
+                    Vector3 quadrantPos = Vector3.zero;
                     switch (playerId)
                     {
                         case PlayerID.One:
-                            debug_pos = new Vector3(-3.25f, 1.7f, 1.1f);
+                            quadrantPos = new Vector3(-3.25f, 1.7f, 1.1f);
                             break;
                         case PlayerID.Two:
-                            debug_pos = new Vector3(3.25f, 1.7f, 1.1f);
+                            quadrantPos = new Vector3(3.25f, 1.7f, 1.1f);
                             break;
                         case PlayerID.Three:
-                            debug_pos = new Vector3(-3.25f, -2.0f, 1.1f);
+                            quadrantPos = new Vector3(-3.25f, -2.0f, 1.1f);
                             break;
                         case PlayerID.Four:
-                            debug_pos = new Vector3(3.25f, -2.0f, 1.1f);
+                            quadrantPos = new Vector3(3.25f, -2.0f, 1.1f);
                             break;
                     }
-                    wholeHandDest.localPosition = debug_pos;
+                    wholeHandDest.localPosition = quadrantPos;
                 }
                 else
                 {
@@ -457,10 +457,10 @@ public class Environment : MonoBehaviour {
     protected void spawnStar(int index)
     {
         Vector3 position = playerLocations[index].position;
-        Transform star1 = PoolManager.Pools[GameEngine.starsPool].Spawn(starPrefab);
-        star1.position = position;
-        star1.parent = PoolManager.Pools[GameEngine.starsPool].transform;
-        Star star = star1.GetComponent<Star>();
+        Transform starTransform = PoolManager.Pools[GameEngine.starsPool].Spawn(starPrefab);
+        starTransform.position = position;
+        starTransform.parent = PoolManager.Pools[GameEngine.starsPool].transform;
+        Star star = starTransform.GetComponent<Star>();
         star.init(lifeTime, this);
         starsSpawned[index] = star;
     }
@@ -471,7 +471,7 @@ public class Environment : MonoBehaviour {
         // or -1 this wraps to the last location.
         int destInd = currentDestIndex - 1;
         if (destInd < 0)
-            destInd = (int)playerLocations.Length - 1;
+            destInd = playerLocations.Length - 1;
         return destInd;
     }
 
