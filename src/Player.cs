@@ -224,7 +224,7 @@ public class Player : MonoBehaviour {
 			rigbod = ragdollElem.gameObject.AddComponent<Rigidbody2D>();
 		}
 		// Setting constraints to zero frees both position and rotation so the piece can tumble.
-		rigbod.constraints = 0;
+		rigbod.constraints = RigidbodyConstraints2D.None;
 		rigbod.AddForce(new Vector3(Random.value*throwForce-throwForce/2f, throwForce));
 		rigbod.AddTorque(Random.value*torgue);
 	}
@@ -459,10 +459,10 @@ public class Player : MonoBehaviour {
 					dead = true;
 					Transform obstPlace = other.transform.parent;
 					Wskazowka obstacle = obstPlace.GetComponent<Wskazowka>();					
-						GameObject wsk = Instantiate(traceSplatPrefab,obstacle.bloodPlace.position , Quaternion.identity) as GameObject;
-						wsk.transform.parent = obstacle.transform;
-					GameObject wsk2 = Instantiate(wskazowkaSlad,obstacle.getSladPosition() , Quaternion.identity) as GameObject;
-					wsk2.transform.parent = obstacle.transform;
+						GameObject traceSplat = Instantiate(traceSplatPrefab,obstacle.bloodPlace.position , Quaternion.identity) as GameObject;
+						traceSplat.transform.parent = obstacle.transform;
+					GameObject handTrace = Instantiate(wskazowkaSlad,obstacle.getSladPosition() , Quaternion.identity) as GameObject;
+					handTrace.transform.parent = obstacle.transform;
 					handleDie(obstacle.getSpeed());
 				}
 			}
