@@ -148,7 +148,7 @@ public class GameEngine : MonoBehaviour {
 			if (InputHandlerManager.Instance.JumpPressed()){
 				if (EnvironmentFactory.GetEnvironment(PlayerID.One).handlePress(Direction.LEFT)) {
 					hasReacted = true;
-					playClip(getJumpClip(), jumpAudioSrc[0]);
+					playClip(getJumpClip(), jumpAudioSrc[(int)PlayerID.One]);
 					guiController.hideTapPanel();		
 				}
 				// Only jumps that the environment accepted are sent to the network, so rejected
@@ -475,7 +475,7 @@ public class GameEngine : MonoBehaviour {
 			gameFactory.PlayerDied(player.PlayerID);
 			SaveManager.UpdateStat (StatisticID.TotalDeaths, 1);
 			networkClient.PlayerDied(speed);
-			guiController.inGameScreen.UpdatePlayerWinProgress(0, 0f);
+			guiController.inGameScreen.UpdatePlayerWinProgress((int)PlayerID.One, 0f);
 			player.Environment.OnPlayerDied();
 		}
 	}
@@ -646,7 +646,7 @@ public class GameEngine : MonoBehaviour {
 	}
 	
 	protected GameObject getItemPrefab(){
-		return shopScreen.getPrefab(ItemType.ITEM, currentItemsIds[1]);
+		return shopScreen.getPrefab(ItemType.ITEM, currentItemsIds[(int)ItemType.ITEM]);
 	}
 	
 	public GameObject GetRandomItemPrefab(ItemType itemType){
@@ -660,12 +660,12 @@ public class GameEngine : MonoBehaviour {
 	protected GameObject getPlayerPrefab(){
 		// The slot that holds randomId means a random character. The candidates are the unlocked
 		// characters in tab 0 with the random entry left out, so random can never choose itself.
-		if (currentItemsIds[0] != randomId){
-			return shopScreen.getPrefab(ItemType.CHARACTER, currentItemsIds[0]);
+		if (currentItemsIds[(int)ItemType.CHARACTER] != randomId){
+			return shopScreen.getPrefab(ItemType.CHARACTER, currentItemsIds[(int)ItemType.CHARACTER]);
 		} else {
 			Debug.Log ("Returning random prefab");
 			List<int> available = new List<int>();
-			ShopItem[] items = shopScreen.tabs[0].shopTab.items;
+			ShopItem[] items = shopScreen.tabs[(int)ItemType.CHARACTER].shopTab.items;
 			for (int i=0;i<items.Length;i++){
 				if(isItemUnlocked(items[i]) && items[i].itemId != randomId){
 					available.Add (items[i].itemId);
@@ -703,7 +703,7 @@ public class GameEngine : MonoBehaviour {
 	
 	public void showShop(){
 		guiController.showState(ScreenType.SHOP_SCREEN, false);
-		shopScreen.switchTab(0);
+		shopScreen.switchTab((int)ItemType.CHARACTER);
 	}
 	
 	public void showShopFromEnd(){
@@ -898,12 +898,12 @@ public class GameEngine : MonoBehaviour {
 	
 	public void showHats(){
 		guiController.showState(ScreenType.SHOP_SCREEN, false);
-		shopScreen.switchTab(1);
+		shopScreen.switchTab((int)ItemType.ITEM);
 	}
 	
 	public void showClocks(){
 		guiController.showState(ScreenType.SHOP_SCREEN, false);
-		shopScreen.switchTab(2);
+		shopScreen.switchTab((int)ItemType.BACKGROUND);
 	}
 	
 	public void StartSinglePlayer(){
