@@ -62,8 +62,7 @@ public static class P2PManager
 			{
 				continue;
 			}
-			CSteamID steamIDRemote = current.steamID;
-			if (steamIDRemote.m_SteamID == steamNetwork.GetSteamID() || notSendTo.m_SteamID == current.steamID.m_SteamID)
+			if (current.steamID.m_SteamID == steamNetwork.GetSteamID() || notSendTo.m_SteamID == current.steamID.m_SteamID)
 			{
 				continue;
 			}
@@ -89,8 +88,7 @@ public static class P2PManager
 			{
 				continue;
 			}
-			CSteamID steamIDRemote = current.steamID;
-			if (steamIDRemote.m_SteamID == steamNetwork.GetSteamID())
+			if (current.steamID.m_SteamID == steamNetwork.GetSteamID())
 			{
 				continue;
 			}
@@ -145,8 +143,7 @@ public static class P2PManager
 			{
 				continue;
 			}
-			CSteamID steamIDRemote = current.steamID;
-			if (steamIDRemote.m_SteamID == steamNetwork.GetSteamID())
+			if (current.steamID.m_SteamID == steamNetwork.GetSteamID())
 			{
 				continue;
 			}
@@ -188,19 +185,19 @@ public static class P2PManager
 	{
 		// Closes the tracked session first. It then closes again by raw ID, so a peer that was
 		// never tracked is also closed. The connected-member entry is removed either way.
-		int num = -1;
+		int trackedIndex = -1;
 		for (int i = 0; i < steamIDRemote.Count; i++)
 		{
 			if (steamIDRemote[i].m_SteamID == steamID)
 			{
-				num = i;
+				trackedIndex = i;
 				steamNetwork.CloseP2PSessionWithUser(steamIDRemote[i]);
 				break;
 			}
 		}
-		if (num >= 0)
+		if (trackedIndex >= 0)
 		{
-			steamIDRemote.RemoveAt(num);
+			steamIDRemote.RemoveAt(trackedIndex);
 		}
 		steamNetwork.CloseP2PSessionWithUser(new CSteamID(steamID));
 		LobbyMembersManager.RemoveConnectedMember(steamID);
@@ -261,38 +258,38 @@ public static class P2PManager
 	/// </summary>
 	public static void CheckP2PPackets()
 	{
-		uint num = 0u;
-		CSteamID unknown = default(CSteamID);
-		uint num2 = 0u;
-		// IsP2PPacketAvailable writes the next packet's size into num, and the buffer is sized to
+		uint packetSize = 0u;
+		CSteamID steamIdRemote = default(CSteamID);
+		uint bytesRead = 0u;
+		// IsP2PPacketAvailable writes the next packet's size into packetSize, and the buffer is sized to
 		// match.
-		while (SteamNetworking.IsP2PPacketAvailable(ref num, 0))
+		while (SteamNetworking.IsP2PPacketAvailable(ref packetSize, 0))
 		{
-			byte[] array = new byte[num];
-			bool flag = SteamNetworking.ReadP2PPacket(array, num, ref num2, ref unknown, 0);
+			byte[] packet = new byte[packetSize];
+			bool read = SteamNetworking.ReadP2PPacket(packet, packetSize, ref bytesRead, ref steamIdRemote, 0);
 
 			// Packets from non-members are still read, which takes them off the queue, and then
 			// dropped.
-			LobbyMember lobbyMember = LobbyMembersManager.GetLobbyMember(unknown.m_SteamID);
+			LobbyMember lobbyMember = LobbyMembersManager.GetLobbyMember(steamIdRemote.m_SteamID);
 			if (lobbyMember == null)
 			{
 				continue;
 			}
 
-			// This check must stay before array[0], because an empty packet gives a zero-length
+			// This check must stay before packet[0], because an empty packet gives a zero-length
 			// buffer.
-			if (num < 1u || !flag)
+			if (packetSize < 1u || !read)
 			{
 				continue;
 			}
 
-			GameNetworkMessage gameNetworkMessage = (GameNetworkMessage)array [0];
+			GameNetworkMessage gameNetworkMessage = (GameNetworkMessage)packet [0];
 			// Ping and PlayerUpdate are left out of this log.
 			if (gameNetworkMessage != GameNetworkMessage.Ping && gameNetworkMessage != GameNetworkMessage.PlayerUpdate && Debugger.MultiplayerMessages)
 			{
 				Debug.Log(string.Format("Network message {0}", gameNetworkMessage));
 			}
-			MultiplayerManager.Instance.OnP2PMessageReceived(gameNetworkMessage, array, lobbyMember, unknown);
+			MultiplayerManager.Instance.OnP2PMessageReceived(gameNetworkMessage, packet, lobbyMember, steamIdRemote);
 		}
 	}
 }
