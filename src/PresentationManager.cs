@@ -1,4 +1,3 @@
-using Steamworks;
 using System;
 using UnityEngine;
 
@@ -76,9 +75,8 @@ public class PresentationManager : MonoBehaviour
 		LobbyMembersManager.RefreshLobbyMembers();
 		foreach (LobbyMember current in LobbyMembersManager.LobbyMembers.Values)
 		{
-			CSteamID steamIDRemote = current.steamID;
 			// Only opponents get a panel.
-			if (steamIDRemote.m_SteamID == steamNetwork.GetSteamID())
+			if (current.steamID.m_SteamID == steamNetwork.GetSteamID())
 			{
 				continue;
 			}
@@ -152,9 +150,9 @@ public class PresentationManager : MonoBehaviour
 		LobbyMember lobbyMember = LobbyMembersManager.GetLobbyMember(opponentId);
 		if (lobbyMember != null)
 		{
-			int num = lobbyMember.playerId - 1;
-			SetPresentationActiveState(num, true);
-			presentationPanel[num].StartPresentation(opponentId);
+			int panelIndex = lobbyMember.playerId - 1;
+			SetPresentationActiveState(panelIndex, true);
+			presentationPanel[panelIndex].StartPresentation(opponentId);
 		}
 	}
 
