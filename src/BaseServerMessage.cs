@@ -55,13 +55,13 @@ public class BaseServerMessage
 	/// </summary>
 	public static T ReadMessage<T>(byte[] buffer) where T : BaseServerMessage
 	{
-		T result = (T)((object)null);
+		T result = default(T);
 		using (BinaryReader binaryReader = new BinaryReader(new MemoryStream(buffer)))
 		{
-			result = (T)((object)Activator.CreateInstance(typeof(T), new object[]
+			result = (T)Activator.CreateInstance(typeof(T), new object[]
 			{
 				binaryReader
-			}));
+			});
 		}
 		return result;
 	}

@@ -7,9 +7,9 @@ public class PlayerIsDeadMessage : BaseServerMessage
 {
 	public ulong deadPlayerID;
 
-	public PlayerIsDeadMessage(ulong speed) : base(GameNetworkMessage.PlayerForceDead)
+	public PlayerIsDeadMessage(ulong deadPlayerID) : base(GameNetworkMessage.PlayerForceDead)
 	{
-		this.deadPlayerID = speed;
+		this.deadPlayerID = deadPlayerID;
 	}
 
 	/// <summary>
