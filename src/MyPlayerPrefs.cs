@@ -38,8 +38,8 @@ public static class MyPlayerPrefs
 
 	public static ulong GetULong(ULongKeys key, ulong defaultValue)
 	{
-		string text = PlayerPrefs.GetString(key.ToString(), null);
-		return text == null ? defaultValue : ulong.Parse(text, CultureInfo.InvariantCulture);
+		string storedText = PlayerPrefs.GetString(key.ToString(), null);
+		return storedText == null ? defaultValue : ulong.Parse(storedText, CultureInfo.InvariantCulture);
 	}
 
 	public static void SetULong(ULongKeys key, ulong value)

@@ -28,12 +28,12 @@ public class StatusDots : MonoBehaviour
 	{
 		// Four steps a second: ".", ".." and "..." each show for 0.25 s, repeating every 0.75 s.
 		dotTime += Time.deltaTime * 4f;
-		int num = Mathf.FloorToInt(dotTime) % 3;
-		string text = ".";
-		for (int i = 0; i < num; i++)
+		int extraDots = Mathf.FloorToInt(dotTime) % 3;
+		string dots = ".";
+		for (int i = 0; i < extraDots; i++)
 		{
-			text += ".";
+			dots += ".";
 		}
-		dotsText.Text = text;
+		dotsText.Text = dots;
 	}
 }
