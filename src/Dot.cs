@@ -8,9 +8,9 @@ public class Dot : MonoBehaviour
 	/// <summary>
 	/// Each SetActive is guarded so an unchanged dot makes no activation calls.
 	/// </summary>
-	public void setCurrent(bool flag)
+	public void setCurrent(bool isCurrent)
 	{
-		if(flag)
+		if(isCurrent)
 		{
 			if(!current.activeInHierarchy)
 				current.SetActive(true);

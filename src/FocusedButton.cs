@@ -38,8 +38,7 @@ public class FocusedButton : MonoBehaviour
 	
 	public FocusedButton GetNextButton(Direction dir)
 	{
-		FocusedButton nextBtn = CheckButton(this, this, dir, new List<FocusedButton>());
-		return nextBtn;
+		return CheckButton(this, this, dir, new List<FocusedButton>());
 	}
 	
 	/// <summary>
@@ -77,8 +76,7 @@ public class FocusedButton : MonoBehaviour
 	/// </summary>
 	public bool IsEnabled()
 	{
-		bool enabled = true;
-		return (enabled && this.gameObject.activeInHierarchy);
+		return this.gameObject.activeInHierarchy;
 	}
 	
 	/// <summary>
@@ -126,9 +124,9 @@ public class FocusedButton : MonoBehaviour
 	/// <summary>
 	/// Losing focus also restores the normal tint, so a button left pressed does not stay darkened.
 	/// </summary>
-	public virtual void showFocus(bool flag)
+	public virtual void showFocus(bool show)
 	{
-		focused = flag;
+		focused = show;
 		if (focused)
 		{
 			if (panel != null)
