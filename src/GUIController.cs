@@ -323,10 +323,10 @@ public class GUIController : MonoBehaviour, IGUIController
 		scoreCounter[(int)playerId].showScore(score);
 	}
 	
-	private IEnumerator scheduldedPanelShowHide(UIPanel pan, float time, bool flag)
+	private IEnumerator scheduldedPanelShowHide(UIPanel pan, float time, bool show)
 	{
 		yield return new WaitForSeconds(time);
-		if(flag)
+		if(show)
 		{
 			pan.BringIn();
 		}

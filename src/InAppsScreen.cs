@@ -5,16 +5,16 @@ public class InAppsScreen : GameScreen
 	public UnityEngine.GameObject closeObject;
 	public SpriteText statusLabel;
 	
-	public void showStatus(bool flag, string text, bool hasCLose = true)
+	public void showStatus(bool statusVisible, string statusText, bool hasCLose = true)
 	{
-		productsObject.SetActive(!flag);
-		statusObject.SetActive(flag);
-		if(flag)
+		productsObject.SetActive(!statusVisible);
+		statusObject.SetActive(statusVisible);
+		if(statusVisible)
 		{
-			statusLabel.Text = text;
+			statusLabel.Text = statusText;
 		}
 		closeObject.SetActive(hasCLose);
-		if(hasCLose && flag)
+		if(hasCLose && statusVisible)
 		{
 			// Index 3 must be the close button in the buttons list; it gets focus only when it is
 			// shown with a status.
