@@ -281,11 +281,11 @@ public class OnlineSelectScreen : GameScreen {
         if(isVisible()){
             // Border color values 2 and 1 are used for ready and not ready, and only while this
             // screen is shown.
-            AvatarsManager.Instance.SetAvatarBorderColor(playerNumber, (BorderColorType)(state ? 2 : 1));
+            AvatarsManager.Instance.SetAvatarBorderColor(playerNumber, state ? BorderColorType.Green : BorderColorType.Red);
         }
 
         // Only the local player's own readiness is reported to the multiplayer manager.
-        if((int)playerId == 0 && state){
+        if(playerId == PlayerID.One && state){
             MultiplayerManager.Instance.OnLocalPlayerReady();
         }
     }
