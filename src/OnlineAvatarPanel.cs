@@ -42,14 +42,14 @@ public class OnlineAvatarPanel : AvatarPanel
 		this.avatarName.Text = shortName;
 		// Width is read after Text is set, because the setter recomputes it. A Width of 4 gives
 		// 7.2; a Width of 2 gives 4.7, which is clamped to 5.
-		float num = Mathf.Clamp(this.avatarName.Width * 1.25f + 2.2f, 5f, 8.2f);
-		this.bkgTransform.localScale = new Vector3(num, 1.7f, 1f);
+		float bkgWidth = Mathf.Clamp(this.avatarName.Width * 1.25f + 2.2f, 5f, 8.2f);
+		this.bkgTransform.localScale = new Vector3(bkgWidth, 1.7f, 1f);
 		if (this.isRightSide)
 		{
 			// The avatar's x follows the background scale: 5 gives -1.4, 8.2 gives -3.4, and 6.6
 			// gives -2.4.
-			float num2 = Mathf.Lerp(-1.4f, -3.4f, Mathf.InverseLerp(5f, 8.2f, num));
-			this.avatarTransform.localPosition = new Vector3(num2, this.avatarTransform.localPosition.y, this.avatarTransform.localPosition.z);
+			float avatarX = Mathf.Lerp(-1.4f, -3.4f, Mathf.InverseLerp(5f, 8.2f, bkgWidth));
+			this.avatarTransform.localPosition = new Vector3(avatarX, this.avatarTransform.localPosition.y, this.avatarTransform.localPosition.z);
 		}
 	}
 
