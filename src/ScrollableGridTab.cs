@@ -89,7 +89,7 @@ public class ScrollableGridTab : ScrollableShopTab
         int lastIndex = lastPage * itemsPerPage;
 
         // The scroll limit keeps the last page's first column one column inside the start point.
-        minX = scrollingContainer.localPosition.x - ((ShopUIObject)shopItems[lastIndex]).transform.localPosition.x
+        minX = scrollingContainer.localPosition.x - shopItems[lastIndex].transform.localPosition.x
             - delta.x;
 
         // Two fewer dots than columns, because scroll stops skip the first and last column.
