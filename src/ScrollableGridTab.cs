@@ -27,8 +27,8 @@ public class ScrollableGridTab : ScrollableShopTab
         delta = nextItemPosition.localPosition - pos;
         Vector3 vertdelta = secondRowPos.localPosition - firstItemPosition.localPosition;
 
-        int curCol = 0;
         int curRow = 0;
+        int curCol = 0;
         int curPage = 0;
         totalColumns = (items.Length > 0) ? 1 : 0;
 
@@ -43,31 +43,31 @@ public class ScrollableGridTab : ScrollableShopTab
             bool unlock = gameEngine.isItemUnlocked(items[i]);
             iugo.init(items[i], !unlock, currentItemId == items[i].itemId, shopScreen);
             shopItems.Add(iugo);
-            // Here curCol counts down a column and the second value is the global column across
+            // Here curRow counts down a column and the second value is the global column across
             // pages, e.g. page 1, column 2 with width 3 gives 5.
-            iugo.setLocation(curCol, curRow + curPage * pageWidth, curPage);
+            iugo.setLocation(curRow, curCol + curPage * pageWidth, curPage);
             ids.Add(items[i].itemId);
 
 
-            curCol++;
+            curRow++;
             // A filled column starts a new one; totalColumns grows only when more items follow.
-            if (curCol == pageHeight)
+            if (curRow == pageHeight)
             {
-                curRow++;
+                curCol++;
                 if (i < items.Length - 1)
                 {
                     totalColumns++;
                 }
-                curCol = 0;
-                if (curRow < pageWidth)
+                curRow = 0;
+                if (curCol < pageWidth)
                 {
-                    pos = firstItemPosition.localPosition + (pageWidth * curPage + curRow) * delta;
+                    pos = firstItemPosition.localPosition + (pageWidth * curPage + curCol) * delta;
                 }
                 else
                 {
                     curPage++;
                     pos = firstItemPosition.localPosition + (pageWidth * curPage) * delta;
-                    curRow = 0;
+                    curCol = 0;
                 }
             }
         }
