@@ -79,7 +79,7 @@ public class LevelProgressBar : MonoBehaviour{
             
         progressBar.Value = SaveManager.GetLevelProgress();
         // currExp is the bar fill on a 0..100 scale, so a progress of 0.4 gives 40.
-        currExp = progressBar.Value * 100f;
+        currExp = progressBar.Value * SaveManager.ExperiencePerLevel;
         shownLevel = SaveManager.GetCurrentLevel();
         SaveManager.SetFloatValue(FloatKeys.Experience, SaveManager.GetFloatValue(FloatKeys.Experience, 0f) + exp);
     }
@@ -127,12 +127,12 @@ public class LevelProgressBar : MonoBehaviour{
                 progressBar.Value = SaveManager.GetLevelProgress();
                 isCounting = false;
             } else {
-                progressBar.Value = currExp / 100f;
+                progressBar.Value = currExp / SaveManager.ExperiencePerLevel;
                 
                 // Crossing 100 means a level-up. 130 becomes 30 on the next bar, and the unlock
                 // sprite moves from the old level's item to the new one.
-                if (currExp > 100f) {
-                    currExp -= 100f;
+                if (currExp > SaveManager.ExperiencePerLevel) {
+                    currExp -= SaveManager.ExperiencePerLevel;
                     int curLevel = ++shownLevel;
 
                     // curLevel is the level the bar has just reached, so curLevel - 1 is the item
