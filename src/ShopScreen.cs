@@ -100,7 +100,7 @@ public class ShopScreen : GameScreen {
 		{
 			tabs[i].init(this, gameE, ids[i]);
 		}
-		this.switchTab(0);
+		this.switchTab((int)ItemType.CHARACTER);
 	}
 
 	public void setUnlocked(ShopItem item)
