@@ -279,8 +279,8 @@ public class OnlineSelectScreen : GameScreen {
         playerPanel[playerNumber].SetReadyState(state);
 
         if(isVisible()){
-            // Border color values 2 and 1 are used for ready and not ready, and only while this
-            // screen is shown.
+            // Green and Red borders are used for ready and not ready, and only while this screen is
+            // shown.
             AvatarsManager.Instance.SetAvatarBorderColor(playerNumber, state ? BorderColorType.Green : BorderColorType.Red);
         }
 

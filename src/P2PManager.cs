@@ -261,8 +261,8 @@ public static class P2PManager
 		uint packetSize = 0u;
 		CSteamID steamIdRemote = default(CSteamID);
 		uint bytesRead = 0u;
-		// IsP2PPacketAvailable writes the next packet's size into packetSize, and the buffer is sized to
-		// match.
+		// IsP2PPacketAvailable writes the next packet's size into packetSize, and the buffer is sized
+		// to match.
 		while (SteamNetworking.IsP2PPacketAvailable(ref packetSize, 0))
 		{
 			byte[] packet = new byte[packetSize];
