@@ -223,7 +223,7 @@ public class Player : MonoBehaviour {
 		if(rigbod == null){
 			rigbod = ragdollElem.gameObject.AddComponent<Rigidbody2D>();
 		}
-		// Setting constraints to zero frees both position and rotation so the piece can tumble.
+		// Setting constraints to None frees both position and rotation so the piece can tumble.
 		rigbod.constraints = RigidbodyConstraints2D.None;
 		rigbod.AddForce(new Vector3(Random.value*throwForce-throwForce/2f, throwForce));
 		rigbod.AddTorque(Random.value*torgue);
